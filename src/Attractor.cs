@@ -1,0 +1,14 @@
+/*
+ * Hides this marker's mesh at startup, so the object stays in the scene but is not seen.
+ */
+using UnityEngine;
+
+public class Attractor : MonoBehaviour
+{
+    void Start()
+    {
+        MeshRenderer renderer = GetComponent<MeshRenderer>();
+
+        renderer.enabled = false;
+    }
+}

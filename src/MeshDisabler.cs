@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MeshDisabler : MonoBehaviour
+{
+    void Start()
+    {
+        GetComponent<MeshRenderer>().enabled = false;
+    }
+}

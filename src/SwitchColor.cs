@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Roterra/Switches/Switch Color")]
+public class SwitchColor : ScriptableObject
+{
+    public Color color;
+}

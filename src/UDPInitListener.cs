@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class UDPInitListener : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

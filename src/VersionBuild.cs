@@ -1,0 +1,6 @@
+using UnityEngine;
+
+
+public static class VersionBuild {
+    public static int build = 301;
+}
