@@ -124,6 +124,11 @@ public class GameStateManager : MonoBehaviour
 		cameraManager.InitCamera ();
 		cameraManager.SetupCamera (levelConfig.cameraStartingPosition);
 		cameraManager.SetPostProcessing (levelConfig.levelConfigData.skyLighting.postProcessing);
+		var cameraCuller = cameraManager.GetComponent<CameraCuller> ();
+		if (cameraCuller != null)
+		{
+			cameraCuller.SetupCameraCuller ();
+		}
 
 		// Get FocusCamera and set it up
 		var focusCameraObject = GameObject.Find ("Camera Focus");

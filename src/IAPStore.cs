@@ -34,6 +34,10 @@ public class IAPStore : MonoBehaviour, IStoreListener
         {
             return;
         }
+
+        ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+        builder.AddProduct(FULL_GAME_PURCHASE_ID, ProductType.NonConsumable);
+        UnityPurchasing.Initialize(this, builder);
     }
 
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions)

@@ -178,7 +178,7 @@ public class PathfindingNode : MonoBehaviour, ICheckConfig
         CostEST = 0f;
 
         int performanceClass = (int)DeviceInfo.GetProcessorPerformanceClass();
-        if (performanceClass <= (int)ProcessorPerformanceClass.NORMAL)
+        if (performanceClass <= (int)DeviceInfo.ProcessorPerformanceClass.Medium)
         {
             nodeUpdateSleep = isRestricted ? PATHFINDING_NODE_INTERIOR_WAIT_SLOW : PATHFINDING_NODE_WAIT_SLOW;
         }

@@ -6,6 +6,7 @@ public class StoryVideoPlayer : MonoBehaviour
 {
     private VideoPlayer videoPlayer;
     public CanvasGroup canvasGroup;
+    [SerializeField] private string nextScene = Constants.SCENE_STORY_VIEWER;
 
     void Start() 
 	{
@@ -45,6 +46,6 @@ public class StoryVideoPlayer : MonoBehaviour
     private void LoadNextLevel()
     {
         BackgroundMusicManager.Stop();
-        SceneLoader.Instance.LoadScene("StoryViewer");
+        SceneLoader.Instance.LoadScene(nextScene);
     }
 }

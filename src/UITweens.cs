@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 
 public static class UITweens {
-	public static IEnumerator FadeCanvasIn(CanvasGroup target, float duration, System.Action onComplete = null) {
+	public static IEnumerator FadeCanvasIn(CanvasGroup target, float duration = Constants.STORY_UI_FADE_DURATION, System.Action onComplete = null) {
         float t = 0.0f;
         target.interactable = true;
         target.blocksRaycasts = true;
@@ -21,7 +21,7 @@ public static class UITweens {
         }
     }
     
-    public static IEnumerator FadeCanvasOut(CanvasGroup target, float duration, System.Action onComplete = null) {
+    public static IEnumerator FadeCanvasOut(CanvasGroup target, float duration = Constants.STORY_UI_FADE_DURATION, System.Action onComplete = null) {
         float t = 0.0f;
         target.interactable = false;
 

@@ -9,7 +9,7 @@ public class VersionChecker : MonoBehaviour {
     private float showDuration = 1.0f;
     private float hideDuration = 0.5f;
 
-    private string serverURL = "https://games.example/game_directory/roterra.version";
+    [SerializeField] private string serverURL = "https://games.example/game_directory/roterra.version";
 
 
     // Use this for initialization
@@ -18,6 +18,7 @@ public class VersionChecker : MonoBehaviour {
         canvasGroup.alpha = 0.0f;
         canvasGroup.interactable = false;
         canvasGroup.blocksRaycasts = false;
+        StartCoroutine(VerifyBuild());
 	}
 	
     IEnumerator VerifyBuild() {
