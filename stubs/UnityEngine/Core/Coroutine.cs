@@ -43,7 +43,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool Done;
-        internal Action onDone;
         public bool isDone { get { return Done; } }
         public float progress { get { return Done ? 1f : 0f; } }
         public bool allowSceneActivation { get; set; } = true;
