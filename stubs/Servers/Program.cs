@@ -64,8 +64,15 @@ namespace Servers
             byte[] bytes = Encoding.UTF8.GetBytes(answer);
             context.Response.StatusCode = status;
             context.Response.ContentType = path == "/version.txt" ? "text/plain" : "application/json";
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            try
+            {
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+            catch (HttpListenerException)
+            {
+                // the client went away (a game that quit right after sending): what it sent is kept all the same
+            }
         }
 
         static string Route(string method, string path, string contentType, string body, ref int status)

@@ -1,6 +1,6 @@
 // Stand-in for Unity's AudioSource (not the engine): makes no sound. It keeps the clip, volume, loop and mute set on it,
 // counts as playing for the clip's length in game time from Play (until Stop, or on and on when looping) and while a
-// PlayOneShot clip lasts, and adds every clip it starts to UnityHost.PlayedSounds.
+// PlayOneShot clip lasts, and adds every clip it starts to UnityHost.PlayedSounds (its volume to PlayedVolumes).
 namespace UnityEngine
 {
     public sealed class AudioSource : Behaviour
@@ -13,6 +13,7 @@ namespace UnityEngine
         static AudioSource()
         {
             UnityHost.resetting += UnityHost.PlayedSounds.Clear;
+            UnityHost.resetting += UnityHost.PlayedVolumes.Clear;
         }
 
         public AudioClip clip { get; set; }
@@ -47,6 +48,7 @@ namespace UnityEngine
             playing = true;
             playStart = Time.time;
             UnityHost.PlayedSounds.Add(clip);
+            UnityHost.PlayedVolumes.Add(mute ? 0f : volume);
         }
 
         /// <summary>Stops the clip started by Play (one-shot clips play on, as in Unity).</summary>
@@ -70,6 +72,7 @@ namespace UnityEngine
             }
             oneShotEnd = Mathf.Max(oneShotEnd, Time.time + clip.length);
             UnityHost.PlayedSounds.Add(clip);
+            UnityHost.PlayedVolumes.Add(mute ? 0f : volume * volumeScale);
         }
 
         internal override void EngineUpdate()

@@ -18,7 +18,14 @@ namespace UnityEngine
         readonly int instanceId = nextInstanceId++;
         internal bool destroyed;
 
-        public string name { get; set; } = "";
+        string objectName = "";
+
+        /// <summary>A component shares its GameObject's name.</summary>
+        public string name
+        {
+            get { return this is Component c && !ReferenceEquals(c.gameObjectField, null) ? c.gameObjectField.name : objectName; }
+            set { if (this is Component c && !ReferenceEquals(c.gameObjectField, null)) c.gameObjectField.name = value; else objectName = value; }
+        }
         public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return instanceId; }

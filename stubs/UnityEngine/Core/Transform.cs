@@ -203,7 +203,13 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public Vector2 anchoredPosition { get; set; }
+        /// <summary>The pivot's position (localPosition) relative to the anchor reference point in the parent's rect.</summary>
+        public Vector2 anchoredPosition
+        {
+            get { Vector2 a = AnchorReference(); return new Vector2(localPosition.x - a.x, localPosition.y - a.y); }
+            set { Vector2 a = AnchorReference(); localPosition = new Vector3(value.x + a.x, value.y + a.y, localPosition.z); }
+        }
+
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
@@ -211,6 +217,16 @@ namespace UnityEngine
 
         /// <summary>The rectangle in local space, from the size and pivot (anchors are not stretched here).</summary>
         public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
+
+        /// <summary>Where the anchors are in the parent's rect; anchors apart are interpolated by the pivot.</summary>
+        Vector2 AnchorReference()
+        {
+            RectTransform parentRect = parent as RectTransform;
+            if (parentRect == null) return Vector2.zero;
+            Rect r = parentRect.rect;
+            return new Vector2(r.x + Mathf.Lerp(anchorMin.x, anchorMax.x, pivot.x) * r.width,
+                r.y + Mathf.Lerp(anchorMin.y, anchorMax.y, pivot.y) * r.height);
+        }
     }
 
     public class UnityException : System.Exception

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Application and its enums (not the engine): a desktop player that is always playing;
+// Stand-in for Unity's Application and its enums (not the engine): a desktop player (or the platform the host names) that is always playing;
 // product name and version come from the host; OpenURL records and prints the URL; Quit asks the host loop to end.
 using System;
 
@@ -32,15 +32,18 @@ namespace UnityEngine
 
     public static class Application
     {
-        /// <summary>The desktop player of the system this runs on.</summary>
+        /// <summary>The platform the host names, else the desktop player of the system this runs on.</summary>
         public static RuntimePlatform platform
         {
             get
             {
+                if (hostPlatform.HasValue) return hostPlatform.Value;
                 if (OperatingSystem.IsWindows()) return RuntimePlatform.WindowsPlayer;
                 return OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
             }
         }
+
+        internal static RuntimePlatform? hostPlatform;
 
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static bool isPlaying { get { return true; } }

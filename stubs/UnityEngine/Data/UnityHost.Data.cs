@@ -32,6 +32,7 @@ namespace UnityEngine
             QuitRequested = false;
             PlayerPrefs.SetFile(PlayerPrefs.file);
             Application.targetFrameRate = -1;
+            Application.hostPlatform = null;
             RenderSettings.skybox = null;
             RenderSettings.ambientLight = default(Color);
             GUI.skin = null;
@@ -42,6 +43,12 @@ namespace UnityEngine
         {
             Application.productName = productName;
             Application.version = version;
+        }
+
+        /// <summary>The platform the player runs on, as Application.platform reports it (a desktop one until set).</summary>
+        public static void SetPlatform(RuntimePlatform platform)
+        {
+            Application.hostPlatform = platform;
         }
 
         /// <summary>The file PlayerPrefs reads on its next use and writes on Save.</summary>
