@@ -7,9 +7,15 @@ using UnityEngine;
 public class BackgroundMusicManager : MonoBehaviour
 {
     /// <summary>
-    /// Whether the music is muted; read from the music preference when the manager is made.
+    /// Whether the music is muted, as the music preference says.
     /// </summary>
-    public static bool muted;
+    public static bool muted
+    {
+        get
+        {
+            return !PlayerGameState.MusicEnabled;
+        }
+    }
 
     private static BackgroundMusicManager instance;
 
@@ -57,7 +63,6 @@ public class BackgroundMusicManager : MonoBehaviour
     /// </summary>
     public static void ToggleMute(bool mute)
     {
-        muted = mute;
         PlayerGameState.MusicEnabled = !mute;
         if (instance != null)
         {
@@ -73,7 +78,6 @@ public class BackgroundMusicManager : MonoBehaviour
             DontDestroyOnLoad(managerObject);
             instance = managerObject.AddComponent<BackgroundMusicManager>();
             instance.audioSource = managerObject.AddComponent<AudioSource>();
-            muted = !PlayerGameState.MusicEnabled;
             instance.audioSource.mute = muted;
         }
         return instance;

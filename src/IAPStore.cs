@@ -7,8 +7,8 @@ public class IAPStore : MonoBehaviour, IStoreListener
 {
     private const string FULL_GAME_PURCHASE_ID = "com.evvavia.roterra.fullgame";
 
-    private static IStoreController storeController;
-    private static IExtensionProvider storeExtensionProvider;
+    private IStoreController storeController;
+    private IExtensionProvider storeExtensionProvider;
 
     [SerializeField] private ErrorMessage errorMessage;
     [SerializeField] private Button restoreButton;
