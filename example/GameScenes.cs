@@ -57,9 +57,11 @@ public static class GameScenes
         Make("EventSystem", null, typeof(EventSystem));
         var camera = Make(Constants.GAMEOBJECT_CAMERA_MAIN, null, typeof(Camera), typeof(CameraManager));
         camera.tag = "MainCamera";
+        camera.GetComponent<CameraManager>().cameraLerpCurve = AnimationCurve.Constant(0f, 1000f, 0.1f);
 
         var sfx = Make("SFX", null, typeof(AudioSource), typeof(SFXManager)).GetComponent<SFXManager>();
-        sfx.sfxClips = new[] { Clip("touch"), Clip("levelComplete"), Clip("cubeLocked2"), Clip("portalTeleport") };
+        sfx.sfxClips = new[] { Clip("touch"), Clip("levelComplete"), Clip("cubeLocked2"), Clip("portalTeleport"),
+            Clip("switchActivate"), Clip("firebreak") };
 
         Transform canvas = Make("UI", null, typeof(RectTransform), typeof(Canvas)).transform;
         Make("UI Background", canvas, typeof(RectTransform), typeof(CanvasGroup));
@@ -123,6 +125,8 @@ public static class GameScenes
         player.layer = Constants.LAYER_ID_ACTOR;
         player.GetComponent<Rigidbody>().isKinematic = true;
         Make("Model", player.transform, typeof(Animator));
+        player.GetComponent<PlayerIcon>().enabledIconSprite = Resources.Load<Sprite>("Icons/Player");
+        player.GetComponent<PlayerIcon>().disabledIconSprite = Resources.Load<Sprite>("Icons/Player Disabled");
         player.transform.position = nodes[0].transform.position;
         cubeManager.GetComponent<PlayerManager>().playerGameObjects = new[] { player };
 

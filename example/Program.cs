@@ -35,7 +35,7 @@ public static class Program
         }
         Console.WriteLine();
 
-        for (int i = 0; i < 600 && !PlayerGameState.IsLevelUnlocked(level.name); i++)
+        for (int i = 0; i < 600 && (movement.FollowingPath() || !PlayerGameState.IsLevelUnlocked(level.name)); i++)
         {
             UnityHost.Frame();
         }
