@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,7 +8,8 @@ using Xunit;
 
 /// <summary>
 /// Base of every test: a fresh Unity stand-in (no objects, scenes or assets), a fresh prefs file and the game's
-/// static caches cleared, as at a new start of the game.
+/// static caches cleared, as at a new start of the game;
+/// random numbers are seeded so that a run repeats.
 /// </summary>
 public abstract class TestWorld : IDisposable
 {
@@ -18,6 +20,9 @@ public abstract class TestWorld : IDisposable
         UnityHost.Reset();
         UnityHost.SetPrefsFile(prefsFile);
         UnityHost.SetApplication("Game", "1.0");
+        UnityEngine.Random.InitState(1);
+        PlayerGameState.GameComplete = false;
+        typeof(LocalizationManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     public void Dispose()
