@@ -18,7 +18,6 @@ namespace UnityEngine.Events
         internal void Add(Delegate call) { Calls.Add(call); }
         internal void Remove(Delegate call) { Calls.RemoveAll(d => d.Equals(call)); }
 
-        public void RemoveAllListeners() { Calls.Clear(); }
     }
 
     [Serializable]

@@ -96,11 +96,6 @@ namespace UnityEngine.Networking
             return operation;
         }
 
-        public AsyncOperation SendWebRequest()
-        {
-            return Send();
-        }
-
         HttpRequestMessage BuildMessage()
         {
             var message = new HttpRequestMessage(new HttpMethod(method), new Uri(url, UriKind.Absolute));

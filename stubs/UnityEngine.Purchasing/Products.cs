@@ -40,7 +40,6 @@ namespace UnityEngine.Purchasing
         /// <summary>Set once a purchase is paid; null before.</summary>
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public class ProductCollection

@@ -59,10 +59,6 @@ namespace UnityEngine.SceneManagement
             return scene;
         }
 
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
-
-        public static int sceneCount { get { return loaded.Count; } }
         public static int sceneCountInBuildSettings { get { return buildPaths.Count; } }
 
         internal static string PathOf(string name)
@@ -82,17 +78,7 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() { return new Scene(activeSceneData); }
 
-        public static bool SetActiveScene(Scene scene)
-        {
-            SceneData d = loaded.FirstOrDefault(s => s.handle == scene.handle);
-            if (d == null) return false;
-            activeSceneData = d;
-            return true;
-        }
-
-        public static Scene GetSceneAt(int index) { return new Scene(loaded[index]); }
         public static Scene GetSceneByName(string name) { return new Scene(loaded.FirstOrDefault(s => s.name == name)); }
-        public static Scene GetSceneByBuildIndex(int buildIndex) { return GetSceneByName(NameOf(buildIndex)); }
 
         public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
@@ -139,8 +125,6 @@ namespace UnityEngine.SceneManagement
                 buildingScene = outer;
             }
             scene.isLoaded = true;
-            if (mode == LoadSceneMode.Single) Time.levelLoadTime = Time.time;
-            sceneLoaded?.Invoke(new Scene(scene), mode);
             op.Complete();
         }
 
@@ -153,11 +137,9 @@ namespace UnityEngine.SceneManagement
             scene.isLoaded = false;
             loaded.Remove(scene);
             if (activeSceneData == scene) activeSceneData = loaded.FirstOrDefault();
-            sceneUnloaded?.Invoke(new Scene(scene));
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex)); }
 
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
@@ -184,8 +166,6 @@ namespace UnityEngine.SceneManagement
             dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", isLoaded = true };
             activeSceneData = Untitled();
             buildingScene = null;
-            sceneLoaded = null;
-            sceneUnloaded = null;
         }
     }
 

@@ -9,10 +9,6 @@ namespace UnityEngine.UI
     [Serializable]
     public struct SpriteState
     {
-        public Sprite highlightedSprite { get; set; }
-        public Sprite pressedSprite { get; set; }
-        public Sprite selectedSprite { get; set; }
-        public Sprite disabledSprite { get; set; }
     }
 
     public class Selectable : MonoBehaviour

@@ -59,11 +59,6 @@ namespace UnityEngine.Video
             audioMutes[trackIndex] = mute;
         }
 
-        public bool GetDirectAudioMute(ushort trackIndex)
-        {
-            return audioMutes.TryGetValue(trackIndex, out bool mute) && mute;
-        }
-
         internal override void EngineUpdate()
         {
             if (!awakeHandled)

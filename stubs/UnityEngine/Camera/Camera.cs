@@ -34,7 +34,6 @@ namespace UnityEngine
         /// <summary>Vertical field of view in degrees.</summary>
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
 
         /// <summary>Texture the camera renders into (kept only; nothing is rendered).</summary>
         public RenderTexture targetTexture { get; set; }

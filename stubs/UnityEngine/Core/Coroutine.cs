@@ -1,5 +1,5 @@
 // Stand-in for Unity's coroutines (not the engine): yield null, WaitForSeconds, WaitForEndOfFrame, a nested IEnumerator or
-// Coroutine, AsyncOperation and CustomYieldInstruction, resumed by the host's frame loop.
+// Coroutine and AsyncOperation, resumed by the host's frame loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,43 +16,14 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public virtual void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool Done;
         public bool isDone { get { return Done; } }
-        public float progress { get { return Done ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
 
         internal void Complete()
         {
             Done = true;
-            completed?.Invoke(this);
         }
     }
 
@@ -106,7 +77,7 @@ namespace UnityEngine
             }
             waitingOn = routine.Current;
             if (waitingOn is WaitForSeconds w) waitUntil = Time.time + w.seconds;
-            else if (waitingOn is IEnumerator nested && !(waitingOn is CustomYieldInstruction)) waitingOn = Start(owner, nested);
+            else if (waitingOn is IEnumerator nested) waitingOn = Start(owner, nested);
         }
 
         bool Ready(bool endOfFrame)
@@ -118,7 +89,6 @@ namespace UnityEngine
                 case WaitForSeconds _: return Time.time >= waitUntil - 1e-5f;
                 case Coroutine c: return c.done;
                 case AsyncOperation op: return op.isDone;
-                case CustomYieldInstruction y: return !y.keepWaiting;
                 default: return lastStepFrame != Time.frameCount;
             }
         }

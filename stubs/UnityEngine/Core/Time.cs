@@ -5,14 +5,10 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         public static float smoothDeltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        internal static float levelLoadTime;
 
         internal static void Advance(float dt)
         {
@@ -25,7 +21,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = smoothDeltaTime = realtimeSinceStartup = levelLoadTime = 0f;
+            time = deltaTime = smoothDeltaTime = realtimeSinceStartup = 0f;
             frameCount = 0;
             timeScale = 1f;
         }

@@ -105,21 +105,11 @@ namespace UnityEngine
 
         static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public int GetSiblingIndex() { return parentField == null ? 0 : parentField.children.IndexOf(this); }
-
-        public void SetSiblingIndex(int index)
+        public void SetAsFirstSibling()
         {
             if (parentField == null) return;
             parentField.children.Remove(this);
-            parentField.children.Insert(Mathf.Clamp(index, 0, parentField.children.Count), this);
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.parentField) if (t == parent) return true;
-            return false;
+            parentField.children.Insert(0, this);
         }
 
         /// <summary>Finds a child by name, or by a path such as "Child/Grandchild".</summary>
@@ -151,17 +141,6 @@ namespace UnityEngine
             Vector3 local = parentField == null ? p : parentField.InverseTransformPoint(p);
             Vector3 v = Quaternion.Inverse(localRotationField) * (local - localPositionField);
             return new Vector3(Div(v.x, localScaleField.x), Div(v.y, localScaleField.y), Div(v.z, localScaleField.z));
-        }
-
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
-
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.World ? translation : TransformDirection(translation);
         }
 
         public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }

@@ -28,7 +28,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -39,7 +38,6 @@ namespace UnityEngine
         private static readonly bool[] mouseUp = new bool[3];
         private static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
         private static readonly List<Touch> touchList = new List<Touch>();
 
         static Input()
@@ -52,7 +50,6 @@ namespace UnityEngine
                 }
                 keysHeld.Clear();
                 keysDown.Clear();
-                keysUp.Clear();
                 touchList.Clear();
                 mousePosition = Vector3.zero;
             };
@@ -74,7 +71,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 
         internal static void SetMouseButton(int button, bool pressed)
         {
@@ -95,27 +91,17 @@ namespace UnityEngine
             {
                 keysDown.Add(key);
             }
-            else if (!pressed && keysHeld.Remove(key))
+            else if (!pressed)
             {
-                keysUp.Add(key);
+                keysHeld.Remove(key);
             }
         }
 
-        /// <summary>Replaces the touches; a touch's delta, when not given, is its move since the same finger's last position.</summary>
+        /// <summary>Replaces the touches.</summary>
         internal static void SetTouches(Touch[] newTouches)
         {
-            List<Touch> previous = new List<Touch>(touchList);
             touchList.Clear();
-            foreach (Touch touch in newTouches)
-            {
-                Touch t = touch;
-                int old = previous.FindIndex(p => p.fingerId == t.fingerId);
-                if (t.deltaPosition == Vector2.zero && old >= 0)
-                {
-                    t.deltaPosition = t.position - previous[old].position;
-                }
-                touchList.Add(t);
-            }
+            touchList.AddRange(newTouches);
         }
 
         /// <summary>End of frame: clears the one-frame Down/Up states and moves touches on to their next phase.</summary>
@@ -126,13 +112,11 @@ namespace UnityEngine
                 mouseDown[i] = mouseUp[i] = false;
             }
             keysDown.Clear();
-            keysUp.Clear();
             touchList.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
             for (int i = 0; i < touchList.Count; i++)
             {
                 Touch t = touchList[i];
                 t.phase = TouchPhase.Stationary;
-                t.deltaPosition = Vector2.zero;
                 touchList[i] = t;
             }
         }

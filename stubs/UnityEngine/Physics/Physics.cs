@@ -54,15 +54,11 @@ namespace UnityEngine
             UnityHost.resetting += () =>
             {
                 gravity = new Vector3(0f, -9.81f, 0f);
-                queriesHitTriggers = true;
                 touching.Clear();
             };
         }
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-
-        /// <summary>Whether queries with QueryTriggerInteraction.UseGlobal hit triggers (true, as in Unity).</summary>
-        public static bool queriesHitTriggers { get; set; } = true;
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -137,8 +133,8 @@ namespace UnityEngine
 
         private static IEnumerable<Collider> Candidates(int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            bool hitTriggers = queryTriggerInteraction == QueryTriggerInteraction.Collide
-                || (queryTriggerInteraction == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+            // UseGlobal hits triggers, as Unity's default setting does
+            bool hitTriggers = queryTriggerInteraction != QueryTriggerInteraction.Ignore;
             foreach (Collider collider in Object.AllLive<Collider>())
             {
                 if (collider.IsLive && (layerMask & (1 << collider.gameObject.layer)) != 0 && (hitTriggers || !collider.isTrigger))

@@ -19,7 +19,6 @@ namespace UnityEngine
         private Vector3 pendingAngularVelocityChange;
 
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
 

@@ -103,7 +103,6 @@ namespace UnityEngine
     {
         internal readonly PropertyValues values = new PropertyValues();
 
-        public bool isEmpty { get { return values.colors.Count == 0 && values.floats.Count == 0; } }
 
         public void Clear()
         {
