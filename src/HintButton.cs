@@ -17,5 +17,9 @@ public class HintButton : MonoBehaviour {
     public void ToggleHints() {
         PlayerGameState.HintsEnabled = !PlayerGameState.HintsEnabled;
         buttonText.text = PlayerGameState.HintsEnabled ? HIDE_TEXT : DISPLAY_TEXT;
+
+        foreach (SwitchIndicatorController controller in FindObjectsOfType<SwitchIndicatorController>()) {
+            controller.UpdateIndicators();
+        }
     }
 }

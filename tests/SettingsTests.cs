@@ -63,7 +63,9 @@ public class SettingsTests : TestWorld
         Assert.Equal(Color.red, LedColor(led));
 
         Object.FindObjectOfType<HintButton>().ToggleHints();
+        UnityHost.Frames(90);
         Assert.False(PlayerGameState.HintsEnabled);
+        Assert.Equal(Color.white, LedColor(led));
         Assert.Equal("Show Switch Effects", GameObject.Find("Hint Button").GetComponentInChildren<Text>().text);
         Assert.Empty(UnityHost.Exceptions);
     }
