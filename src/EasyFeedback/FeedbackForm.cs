@@ -16,10 +16,6 @@ namespace EasyFeedback
         [SerializeField]
         private string boardURL = string.Empty;
 
-        [Tooltip("The form's panel, shown while the form is open")]
-        [SerializeField]
-        private GameObject formPanel;
-
         /// <summary>
         /// The report being filled in.
         /// </summary>
@@ -28,10 +24,6 @@ namespace EasyFeedback
         public void Show()
         {
             CurrentReport = new Report();
-            if (formPanel != null)
-            {
-                formPanel.SetActive(true);
-            }
             foreach (FormElement element in GetComponentsInChildren<FormElement>(true))
             {
                 element.FormOpened();
@@ -43,10 +35,6 @@ namespace EasyFeedback
             foreach (FormElement element in GetComponentsInChildren<FormElement>(true))
             {
                 element.FormClosed();
-            }
-            if (formPanel != null)
-            {
-                formPanel.SetActive(false);
             }
         }
 

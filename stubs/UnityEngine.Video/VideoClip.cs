@@ -4,17 +4,9 @@ namespace UnityEngine.Video
 {
     public sealed class VideoClip : Object
     {
-        double lengthField = 1.0;
-
         VideoClip() { }
 
-        internal VideoClip(string name, double length)
-        {
-            this.name = name;
-            lengthField = length;
-        }
-
         /// <summary>The length of the clip in seconds.</summary>
-        public double length { get { return lengthField; } }
+        public double length { get { return 1.0; } }
     }
 }

@@ -4,17 +4,9 @@ namespace UnityEngine
 {
     public sealed class AudioClip : Object
     {
-        float lengthField = 1f;
-
         AudioClip() { }
 
-        internal AudioClip(string name, float length)
-        {
-            this.name = name;
-            lengthField = length;
-        }
-
         /// <summary>The length of the clip in seconds.</summary>
-        public float length { get { return lengthField; } }
+        public float length { get { return 1f; } }
     }
 }

@@ -8,11 +8,6 @@ namespace UnityEngine
     [Serializable]
     public struct Keyframe
     {
-        private float m_Time;
-        private float m_Value;
-        private float m_InTangent;
-        private float m_OutTangent;
-
         public Keyframe(float time, float value)
             : this(time, value, 0f, 0f)
         {
@@ -20,35 +15,16 @@ namespace UnityEngine
 
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
-            m_Time = time;
-            m_Value = value;
-            m_InTangent = inTangent;
-            m_OutTangent = outTangent;
+            this.time = time;
+            this.value = value;
+            this.inTangent = inTangent;
+            this.outTangent = outTangent;
         }
 
-        public float time
-        {
-            get { return m_Time; }
-            set { m_Time = value; }
-        }
-
-        public float value
-        {
-            get { return m_Value; }
-            set { m_Value = value; }
-        }
-
-        public float inTangent
-        {
-            get { return m_InTangent; }
-            set { m_InTangent = value; }
-        }
-
-        public float outTangent
-        {
-            get { return m_OutTangent; }
-            set { m_OutTangent = value; }
-        }
+        public float time { get; set; }
+        public float value { get; set; }
+        public float inTangent { get; set; }
+        public float outTangent { get; set; }
     }
 
     [Serializable]

@@ -54,8 +54,10 @@ namespace UnityEngine
             foreach (KeyValuePair<int, T> p in from) to[p.Key] = p.Value;
         }
 
-        internal Color GetColor(int id) { return colors.TryGetValue(id, out Color c) ? c : default(Color); }
-        internal float GetFloat(int id) { return floats.TryGetValue(id, out float f) ? f : 0f; }
+        internal void SetColor(string name, Color value) { colors[Shader.PropertyToID(name)] = value; }
+        internal Color GetColor(string name) { return colors.TryGetValue(Shader.PropertyToID(name), out Color c) ? c : default(Color); }
+        internal void SetFloat(int nameID, float value) { floats[nameID] = value; }
+        internal float GetFloat(string name) { return floats.TryGetValue(Shader.PropertyToID(name), out float f) ? f : 0f; }
     }
 
     public class Material : Object
@@ -88,14 +90,11 @@ namespace UnityEngine
             set { SetColor("_Color", value); }
         }
 
-        public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
-        public void SetColor(int nameID, Color value) { values.colors[nameID] = value; }
-        public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
-        public Color GetColor(int nameID) { return values.GetColor(nameID); }
-        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
-        public void SetFloat(int nameID, float value) { values.floats[nameID] = value; }
-        public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-        public float GetFloat(int nameID) { return values.GetFloat(nameID); }
+        public void SetColor(string name, Color value) { values.SetColor(name, value); }
+        public Color GetColor(string name) { return values.GetColor(name); }
+        public void SetFloat(string name, float value) { values.SetFloat(Shader.PropertyToID(name), value); }
+        public float GetFloat(string name) { return values.GetFloat(name); }
+        public void SetFloat(int nameID, float value) { values.SetFloat(nameID, value); }
     }
 
     /// <summary>Per-renderer property overrides, copied in and out of a Renderer.</summary>
@@ -103,20 +102,9 @@ namespace UnityEngine
     {
         internal readonly PropertyValues values = new PropertyValues();
 
-
-        public void Clear()
-        {
-            values.colors.Clear();
-            values.floats.Clear();
-        }
-
-        public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
-        public void SetColor(int nameID, Color value) { values.colors[nameID] = value; }
-        public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
-        public Color GetColor(int nameID) { return values.GetColor(nameID); }
-        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
-        public void SetFloat(int nameID, float value) { values.floats[nameID] = value; }
-        public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-        public float GetFloat(int nameID) { return values.GetFloat(nameID); }
+        public void SetColor(string name, Color value) { values.SetColor(name, value); }
+        public Color GetColor(string name) { return values.GetColor(name); }
+        public void SetFloat(string name, float value) { values.SetFloat(Shader.PropertyToID(name), value); }
+        public float GetFloat(string name) { return values.GetFloat(name); }
     }
 }
