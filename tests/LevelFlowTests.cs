@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -176,6 +177,11 @@ public class LevelFlowTests : TestWorld, IDisposable
         social.OpenTwitter();
         social.OpenInstagram();
         Assert.Equal(4, UnityHost.OpenedUrls.Distinct().Count(url => url.StartsWith("https://")));
+        Func<string, string> link = name => (string)typeof(PromoMenuController).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        buttons.GetComponent<PromoMenuController>().PreorderOnClick();
+        Assert.Equal(new[] { link("PREORDER_LINK") }, UnityHost.OpenedUrls.Skip(4));
+        buttons.GetComponent<PromoMenuController>().LearnMoreOnClick();
+        Assert.Equal(new[] { link("PREORDER_LINK"), link("WEBSITE_LINK") }, UnityHost.OpenedUrls.Skip(4));
         new GameObject("Menu").AddComponent<MainMenu>().Quit();
         Assert.True(UnityHost.QuitRequested);
     }
