@@ -64,7 +64,7 @@ public class NetworkTests : TestWorld, IDisposable
     }
 
     [Fact]
-    public void J26_SubmittedFeedbackArrivesAsACardTitledFromReportTitle()
+    public void J26_SubmittedFeedbackArrivesAsACardTitledFromReportTitleWithItsFieldsAsSections()
     {
         TestServer.UseConfig("", true);
         UnityHost.RegisterScene(Constants.SCENE_LEVEL_MASTER, () =>
@@ -73,6 +73,12 @@ public class NetworkTests : TestWorld, IDisposable
             var form = GameObject.Find("Feedback");
             GameScenes.SetField(form.GetComponent<EasyFeedback.FeedbackForm>(), "boardURL", server.url + "board/cards");
             GameScenes.Make("Title", form.transform, typeof(RectTransform), typeof(InputField), typeof(EasyFeedback.ReportTitle));
+            var steps = GameScenes.Make("Steps", form.transform, typeof(RectTransform), typeof(InputField), typeof(EasyFeedback.ReportField));
+            steps.GetComponent<EasyFeedback.ReportField>().SectionTitle = "Steps";
+            steps.GetComponent<EasyFeedback.ReportField>().SortOrder = 2;
+            var description = GameScenes.Make("Description", form.transform, typeof(RectTransform), typeof(InputField), typeof(EasyFeedback.ReportField));
+            description.GetComponent<EasyFeedback.ReportField>().SectionTitle = "Description";
+            description.GetComponent<EasyFeedback.ReportField>().SortOrder = 1;
         });
         SceneManager.LoadScene(Constants.SCENE_LEVEL_MASTER);
         UnityHost.Frames(2);
@@ -81,10 +87,20 @@ public class NetworkTests : TestWorld, IDisposable
         Assert.True(feedback.gameObject.activeInHierarchy);
         feedback.Show();
         GameObject.Find("Title").GetComponent<InputField>().text = "Cube stuck & spinning";
+        GameObject.Find("Steps").GetComponent<InputField>().text = "Swipe twice";
+        GameObject.Find("Description").GetComponent<InputField>().text = "It spins";
         feedback.Submit();
 
         Assert.True(TestServer.Pump(() => server.Bodies("/board/cards").Length == 1));
-        Assert.Equal("Cube stuck & spinning", System.Web.HttpUtility.ParseQueryString(server.Bodies("/board/cards")[0])["name"]);
+        var card = System.Web.HttpUtility.ParseQueryString(server.Bodies("/board/cards")[0]);
+        Assert.Equal("Cube stuck & spinning", card["name"]);
+        Assert.Equal("### Description\nIt spins\n### Steps\nSwipe twice\n", card["desc"].Replace("\r", ""));
+
+        feedback.Show();
+        GameObject.Find("Steps").GetComponent<InputField>().text = "";
+        feedback.Submit();
+        Assert.True(TestServer.Pump(() => server.Bodies("/board/cards").Length == 2));
+        Assert.EndsWith("### Steps\n\n", System.Web.HttpUtility.ParseQueryString(server.Bodies("/board/cards")[1])["desc"].Replace("\r", ""));
         Assert.Empty(UnityHost.Exceptions);
     }
 
