@@ -231,10 +231,12 @@ public class LevelFlowTests : TestWorld, IDisposable
         setVersion.Prefix = "v";
         setVersion.VersionNumber = "1.2";
         setVersion.Suffix = " beta";
-        var title = GameScenes.Make("Title", null, typeof(InputField), typeof(EasyFeedback.TabNext));
-        var body = GameScenes.Make("Body", null, typeof(InputField), typeof(EasyFeedback.TabNext));
-        title.GetComponent<EasyFeedback.TabNext>().Next = body.GetComponent<InputField>();
-        body.GetComponent<EasyFeedback.TabNext>().Previous = title.GetComponent<InputField>();
+        var fields = new[] { "Title", "Body", "Steps" }.Select(name => GameScenes.Make(name, null, typeof(InputField), typeof(EasyFeedback.TabNext))).ToArray();
+        for (int i = 0; i < 2; i++)
+        {
+            fields[i].GetComponent<EasyFeedback.TabNext>().Next = fields[i + 1].GetComponent<InputField>();
+            fields[i + 1].GetComponent<EasyFeedback.TabNext>().Previous = fields[i].GetComponent<InputField>();
+        }
         GameScenes.Make("FPS", null, typeof(FPSMonitor));
         UnityHost.Frame(0.25f);
 
@@ -242,15 +244,24 @@ public class LevelFlowTests : TestWorld, IDisposable
         Assert.Equal("v1.2 beta", feedbackVersion.GetComponent<Text>().text);
         Assert.Contains("FPS: 4", UnityHost.GuiLabels);
 
-        title.GetComponent<InputField>().ActivateInputField();
-        UnityHost.KeyDown(KeyCode.Tab);
+        Func<string> focused = () => string.Join(",", fields.Where(f => f.GetComponent<InputField>().isFocused).Select(f => f.name));
+        fields[0].GetComponent<InputField>().ActivateInputField();
+        Assert.Equal("", focused());
         UnityHost.Frame();
-        UnityHost.KeyUp(KeyCode.Tab);
-        Assert.True(body.GetComponent<InputField>().isFocused && !title.GetComponent<InputField>().isFocused);
-        UnityHost.KeyDown(KeyCode.LeftShift);
-        UnityHost.KeyDown(KeyCode.Tab);
-        UnityHost.Frame();
-        Assert.True(title.GetComponent<InputField>().isFocused && !body.GetComponent<InputField>().isFocused);
+        Action<bool> tab = shift =>
+        {
+            if (shift) UnityHost.KeyDown(KeyCode.LeftShift);
+            UnityHost.KeyDown(KeyCode.Tab);
+            UnityHost.Frame();
+            UnityHost.KeyUp(KeyCode.Tab);
+            UnityHost.KeyUp(KeyCode.LeftShift);
+        };
+        tab(false);
+        Assert.Equal("Body", focused());
+        tab(false);
+        Assert.Equal("Steps", focused());
+        tab(true);
+        Assert.Equal("Body", focused());
         Assert.Empty(UnityHost.Exceptions);
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UI controls (not the engine): Selectable (one selected at a time), Button (onClick),
-// Toggle (setting isOn to a new value raises onValueChanged) and InputField (text, focus on select/activate).
+// Toggle (setting isOn to a new value raises onValueChanged) and InputField (text, focus at the LateUpdate after select/activate).
 // Clicks and typing are not simulated: callers invoke onClick, set isOn or set text, as Unity's own handlers do.
 using System;
 using UnityEngine.Events;
@@ -73,12 +73,23 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected string m_Text = "";
         bool focused;
+        bool activating;
 
         public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
         public bool isFocused { get { return focused; } }
 
-        public void ActivateInputField() { focused = true; }
-        public void DeactivateInputField() { focused = false; }
+        /// <summary>As in Unity, the field takes focus at its next LateUpdate, not at once.</summary>
+        public void ActivateInputField() { activating = true; }
+        public void DeactivateInputField() { focused = activating = false; }
+
+        void LateUpdate()
+        {
+            if (activating)
+            {
+                activating = false;
+                focused = true;
+            }
+        }
 
         internal override void OnSelect() { ActivateInputField(); }
         internal override void OnDeselect() { DeactivateInputField(); }
