@@ -41,6 +41,15 @@ public static class Program
         }
         Console.WriteLine("Arrived at: " + movement.CurrentNode.name + ", player at " + player.transform.position);
         Console.WriteLine("Level unlocked: " + PlayerGameState.IsLevelUnlocked(level.name));
+
+        // As the Unity player keeps running, run frames in real time until the game's web requests (the
+        // learning-record statements) have their answers, a few seconds at most
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (UnityHost.WebRequestsInFlight > 0 && clock.Elapsed.TotalSeconds < 5)
+        {
+            System.Threading.Thread.Sleep(1000 / 60);
+            UnityHost.Frame();
+        }
         return PlayerGameState.IsLevelUnlocked(level.name) ? 0 : 1;
     }
 }

@@ -14,6 +14,7 @@ namespace UnityEngine.Networking
     public class UnityWebRequest
     {
         static readonly HttpClient client = new HttpClient();
+        internal static int inFlight;
 
         readonly List<KeyValuePair<string, string>> requestHeaders = new List<KeyValuePair<string, string>>();
         AsyncOperation operation;
@@ -82,6 +83,7 @@ namespace UnityEngine.Networking
                 throw new InvalidOperationException("UnityWebRequest has already been sent; a request can be sent only once");
             }
             operation = new AsyncOperation();
+            Interlocked.Increment(ref inFlight);
             HttpRequestMessage message;
             try
             {
@@ -150,6 +152,7 @@ namespace UnityEngine.Networking
                 downloadHandler.received = body ?? new byte[0];
             }
             Volatile.Write(ref operation.Done, true);
+            Interlocked.Decrement(ref inFlight);
         }
     }
 }

@@ -21,6 +21,9 @@ namespace UnityEngine
             Debug.LogError(e.ToString());
         }
 
+        /// <summary>How many UnityWebRequests that were sent still wait for their answer.</summary>
+        public static int WebRequestsInFlight { get { return Networking.UnityWebRequest.inFlight; } }
+
         /// <summary>Registers a scene: the code that builds its objects stands in for the scene file.</summary>
         public static void RegisterScene(string name, Action build) { SceneManager.builders[name] = build; }
 
