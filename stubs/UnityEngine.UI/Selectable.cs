@@ -1,6 +1,7 @@
 // Stand-in for Unity's UI controls (not the engine): Selectable (one selected at a time), Button (onClick),
-// Toggle (setting isOn to a new value raises onValueChanged) and InputField (text, focus at the LateUpdate after select/activate).
-// Clicks and typing are not simulated: callers invoke onClick, set isOn or set text, as Unity's own handlers do.
+// Toggle (setting isOn to a new value raises onValueChanged) and InputField (text; focus taken at the LateUpdate after
+// select/activate). Clicks and typing are not simulated: callers invoke onClick, set isOn or set text, as Unity's own
+// handlers do.
 using System;
 using UnityEngine.Events;
 
