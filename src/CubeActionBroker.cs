@@ -144,7 +144,7 @@ public class CubeActionBroker : MonoBehaviour,ISwitchActionable, ICheckConfig {
 
 	void SetCubeLock(LockActions lockAction)
 	{
-		if (lockAction == LockActions.None)
+		if (lockAction == LockActions.None || targetCubeControls == null)
 			return;
 		for (int i = 0; i < targetCubeControls.Length; i++) {
 			if (targetCubeControls [i] != null) {
@@ -268,7 +268,7 @@ public class CubeActionBroker : MonoBehaviour,ISwitchActionable, ICheckConfig {
 
 	IEnumerator FocusCR()
 	{		
-		if (focusTarget != null && focusEnabled) {
+		if (focusTarget != null && focusEnabled && focusCamera != null) {
 			Focus ();
 			float timer = 5.0f;
 			while (!focusCamera.IsFocusReady && timer > 0) {

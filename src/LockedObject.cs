@@ -57,9 +57,9 @@ public class LockedObject : MonoBehaviour, IColoredObject
         if (playerKeyInventory.HasKey(KeyColor))
         {
             Locked = false; //remove the lock
-            if (destroyOnUnlock)
+            if (destroyOnUnlock && !chainActions)
             {
-                Destroy(gameObject); //remove the lock, destroy the object
+                Destroy(gameObject); //remove the lock, destroy the object (chained actions destroy it once they are done)
             }
             playerKeyInventory.RemoveKey(KeyColor); //remove the key from the inventory
             Activate();
@@ -94,6 +94,10 @@ public class LockedObject : MonoBehaviour, IColoredObject
                 }
             }
             lockController.Unlock();
+            if (destroyOnUnlock)
+            {
+                Destroy(gameObject); //remove the lock, destroy the object
+            }
             yield break;
         }
         for (int i = 0; i < switchActions.Length; i++)

@@ -71,7 +71,7 @@ public class MultiSwitchMonitor : SwitchEventBase
 
     protected override void Deactivate()
     {
-        if (!isActivated)
+        if (!isActivated || isOneUse)
         {
             return;
         }

@@ -277,6 +277,41 @@ public class LevelPlayTests : TestWorld
         Assert.Empty(UnityHost.Exceptions);
     }
 
+    [Fact]
+    public void J14_BrokerWithoutAFocusCameraLetsGoOfTheLockAndAOneUseMultiSwitchStaysOn()
+    {
+        PathfindingNode[] row = null;
+        CubeRotationControl cube = null;
+        MultiSwitchMonitor multi = null;
+        Load(3, nodes =>
+        {
+            Object.DestroyImmediate(GameObject.Find(Constants.GAMEOBJECT_CAMERA_FOCUS));
+            row = nodes;
+            cube = Cube(new Vector3(0f, 0f, 6f), 1, RotationAllowed.None)[0].GetCubeRotationControl();
+            GameObject[] targets = { cube.transform.parent.gameObject };
+            GameObject switchObject = OnTile("Switch", nodes[1], typeof(CubeActionBroker), typeof(SwitchInteractable));
+            switchObject.GetComponent<CubeActionBroker>().targetCubeGameObjects = targets;
+            switchObject.GetComponent<CubeActionBroker>().focusTarget = cube.gameObject;
+            var monitor = GameScenes.Make("Multi Switch", null, typeof(CubeActionBroker), typeof(MultiSwitchMonitor));
+            multi = monitor.GetComponent<MultiSwitchMonitor>();
+            multi.isOneUse = true;
+            multi.switches = new SwitchEventBase[] { switchObject.GetComponent<SwitchInteractable>() };
+            var broker = monitor.GetComponent<CubeActionBroker>();
+            broker.targetCubeGameObjects = targets;
+            broker.activateRotation = RotationType.Up;
+            broker.deactivateRotation = RotationType.Down;
+        });
+        Quaternion start = cube.transform.rotation;
+
+        // Over the switch and off it again: the cube turns once and stays turned
+        GameScenes.Tap(row[2].transform.position);
+        Assert.True(RunUntil(() => Player().CurrentNode == row[2] && !Player().FollowingPath()));
+        Assert.True(RunUntil(() => !cube.IsBusy && !ElterenUtil.GetLockController().IsLocked));
+        Assert.True(multi.IsActivated);
+        Assert.True(Quaternion.Angle(Quaternion.AngleAxis(90f, Vector3.right) * start, cube.transform.rotation) < 0.1f);
+        Assert.Empty(UnityHost.Exceptions);
+    }
+
     /// <summary>
     /// A level of five tiles: a key on the second (of the lock's colour asset, or a blue one), a red lock on the third
     /// whose PathBlocker holds the fourth node; the player carries a key inventory and its HUD icon shows keys.
@@ -328,6 +363,24 @@ public class LevelPlayTests : TestWorld
         Assert.False(locked.Locked);
         Assert.False(inventory.HasKey(locked.KeyColor));
         Assert.Equal(0, hudKeys.childCount);
+    }
+
+    [Fact]
+    public void LockThatChainsItsActionsAndGoesWhenOpenedFreesTheNodeAndTheInput()
+    {
+        LockedObject locked;
+        PathfindingNode[] row = LoadKeyAndLock(true, out locked);
+        GameScenes.SetField(locked, "chainActions", true);
+        GameScenes.SetField(locked, "destroyOnUnlock", true);
+        Movement player = Player();
+
+        GameScenes.Tap(row[1].transform.position);
+        Assert.True(RunUntil(() => !player.FollowingPath()));
+        GameScenes.Tap(row[4].transform.position);
+        Assert.True(RunUntil(() => !player.FollowingPath()));
+        Assert.Equal(row[4], player.CurrentNode);
+        Assert.Null(GameObject.Find("Lock"));
+        Assert.False(ElterenUtil.GetLockController().IsLocked);
     }
 
     [Fact]
