@@ -102,6 +102,8 @@ public class CubeRotationalIndicators : MonoBehaviour, ICheckConfig {
 
 	private void OnEnable() {
 		if(isInit && cubeRotationalControl != null) {
+			// Awake has subscribed already before the first OnEnable: subscribe once only
+			cubeRotationalControl.OnCubeChanged -= UpdateIndicators;
 			cubeRotationalControl.OnCubeChanged += UpdateIndicators;
 		}
 	}
@@ -210,7 +212,7 @@ public class CubeRotationalIndicators : MonoBehaviour, ICheckConfig {
 		yield return null;
 
 		// wait for lock and for camera focus to be done
-		while(lockController.IsLocked && !focusCamera.IsFocusReady) {
+		while(lockController.IsLocked && (focusCamera == null || !focusCamera.IsFocusReady)) {
 			yield return null;
 		}
 

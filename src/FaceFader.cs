@@ -73,6 +73,13 @@ public class FaceFader : MonoBehaviour, ICheckConfig {
 		}
 	}
 
+	void OnDisable() {
+		// A scale coroutine stops here before its Unlock: release its lock (OnEnable scales down afresh)
+		if (isMoving && lockWhileChanging) {
+			lockController.Unlock();
+		}
+	}
+
 	public void EnableLockWhileChanging() {
 		lockWhileChanging = true;
 	}

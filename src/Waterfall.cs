@@ -45,6 +45,12 @@ public class Waterfall : MonoBehaviour, ICheckConfig {
     private bool isGrounded;
 
     private Coroutine runWaterfallCR;
+    /// <summary>
+    /// The running base and poll loops, kept before they start so that a stop from within their
+    /// first step finds them.
+    /// </summary>
+    private System.Collections.IEnumerator updateWaterfallBaseCR;
+    private System.Collections.IEnumerator updateWaterfallStateCR;
     private WaterfallFSM waterfallFSM;
 
     private const float WATERFALL_BLOCKED_RAYCAST_DISTANCE_FORWARD = 2f;
@@ -165,7 +171,8 @@ public class Waterfall : MonoBehaviour, ICheckConfig {
 
     /// <summary>
     /// Prefers the nearest ancestor named Terrain, falling back to Object; with neither,
-    /// parentFaceFader stays null and no face events are hooked.
+    /// parentFaceFader stays null, no face events are hooked and the state checks count the
+    /// face as up.
     /// </summary>
     private void SetParentFaceFader() {
         Transform parentTransform = DIGUtil.FindParentWithName(transform, "Terrain");
@@ -185,12 +192,15 @@ public class Waterfall : MonoBehaviour, ICheckConfig {
     /// </summary>
     private void Activate() {
         waterfallFSM.CheckState();
-        StartCoroutine(UpdateWaterfallState());
+        updateWaterfallStateCR = UpdateWaterfallState();
+        StartCoroutine(updateWaterfallStateCR);
     }
 
     private void Deactivate() {
         waterfallFSM.CheckState();
-        StopCoroutine(UpdateWaterfallState());
+        if (updateWaterfallStateCR != null) {
+            StopCoroutine(updateWaterfallStateCR);
+        }
     }
 
     #endregion
@@ -240,10 +250,13 @@ public class Waterfall : MonoBehaviour, ICheckConfig {
     }
 
     private void StartWaterfallBaseUpdate() {
-        StartCoroutine(UpdateWaterfallBaseCR());
+        updateWaterfallBaseCR = UpdateWaterfallBaseCR();
+        StartCoroutine(updateWaterfallBaseCR);
     }
     private void StopWaterfallBaseUpdate() {
-        StopCoroutine(UpdateWaterfallBaseCR());
+        if (updateWaterfallBaseCR != null) {
+            StopCoroutine(updateWaterfallBaseCR);
+        }
     }
 
     /// <summary>
@@ -489,7 +502,7 @@ public class Waterfall : MonoBehaviour, ICheckConfig {
         public override WaterfallFSM.WaterfallStates CheckChangeState(Waterfall waterfall) {
             // Inactive takes priority: a disabled object, a blocked spout or a face not up all
             // turn the water off.
-            if (!waterfall.gameObject.activeSelf || waterfall.BlockedByCube() || !waterfall.parentFaceFader.IsFaceUp) {
+            if (!waterfall.gameObject.activeSelf || waterfall.BlockedByCube() || (waterfall.parentFaceFader != null && !waterfall.parentFaceFader.IsFaceUp)) {
                 return WaterfallFSM.WaterfallStates.Inactive;
             }
 
@@ -520,7 +533,7 @@ public class Waterfall : MonoBehaviour, ICheckConfig {
         }
 
         public override WaterfallFSM.WaterfallStates CheckChangeState(Waterfall waterfall) {
-            if (!waterfall.gameObject.activeSelf || waterfall.BlockedByCube() || !waterfall.parentFaceFader.IsFaceUp) {
+            if (!waterfall.gameObject.activeSelf || waterfall.BlockedByCube() || (waterfall.parentFaceFader != null && !waterfall.parentFaceFader.IsFaceUp)) {
                 return WaterfallFSM.WaterfallStates.Inactive;
             }
 
@@ -549,7 +562,7 @@ public class Waterfall : MonoBehaviour, ICheckConfig {
         public override WaterfallFSM.WaterfallStates CheckChangeState(Waterfall waterfall) {
             // Only when all three conditions clear is the kept isGrounded used to choose Grounded
             // or Falling.
-            if (waterfall.gameObject.activeSelf && !waterfall.BlockedByCube() && waterfall.parentFaceFader.IsFaceUp) {
+            if (waterfall.gameObject.activeSelf && !waterfall.BlockedByCube() && (waterfall.parentFaceFader == null || waterfall.parentFaceFader.IsFaceUp)) {
                 if (waterfall.isGrounded) {
                     return WaterfallFSM.WaterfallStates.Grounded;
                 }

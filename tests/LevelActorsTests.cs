@@ -350,6 +350,92 @@ public class LevelActorsTests : TestWorld
         Assert.Empty(UnityHost.Exceptions);
     }
 
+    [Fact]
+    public void J30_WaterfallsFadersAndIndicatorsRunWhatTheyStartOnceAndLetGoOfTheLock()
+    {
+        Waterfall pouring = null, blocked = null, bare = null;
+        FaceFader panel = null;
+        PlayLevel(6, () =>
+        {
+            Transform cube = GameObject.Find("Cube").transform, face = cube.Find("Top/Terrain/Face");
+            cube.tag = "Cube";
+            cube.GetComponent<CubeRotationControl>().rotationAllowed = CubeRotationControl.RotationAllowed.All;
+            // One waterfall pours into a pool, one is blocked by two rocks, one on the bare cube has no face fader
+            pouring = Pour(face, new Vector3(7f, 1f, 0f));
+            blocked = Pour(face, new Vector3(-7f, 1f, 0f));
+            foreach (Vector3 at in new[] { new Vector3(7f, -10f, 0f), new Vector3(-7f, 0.65f, -0.5f), new Vector3(-7f, 0.65f, -1.3f) })
+            {
+                var rock = Make("Rock", null, typeof(BoxCollider));
+                rock.layer = Constants.LAYER_ID_MOVEMENT;
+                rock.transform.position = at;
+                rock.GetComponent<BoxCollider>().size = Vector3.one * (at.y < 0f ? 1f : 0.3f);
+            }
+            bare = Pour(cube, new Vector3(7f, 1f, 4f));
+            var indicators = Make("Indicators", face.parent, typeof(CubeRotationalIndicators)).transform;
+            Make("indicator spin mesh", indicators, typeof(MeshRenderer));
+            Make("indicator rotate mesh", indicators, typeof(MeshRenderer));
+            panel = Part<FaceFader>("Object", cube.Find("Top"));
+            panel.alwaysUp = true;
+        });
+        // The bare one runs too; the pouring one runs one base loop and one poll loop
+        Assert.True(bare.GetComponent<LineRenderer>().enabled);
+        Assert.Equal(2, Running(pouring));
+
+        // The face goes down and up again: each waterfall keeps one poll loop, the pouring one one base loop
+        Transform worldUp = CameraManager.GetWorldUpTransform();
+        worldUp.rotation = Quaternion.Euler(90f, 0f, 0f);
+        UnityHost.Frames(60);
+        worldUp.rotation = Quaternion.identity;
+        UnityHost.Frames(120);
+        Assert.True(pouring.GetComponent<LineRenderer>().enabled && !blocked.GetComponent<LineRenderer>().enabled);
+        Assert.Equal(2, Running(pouring));
+        Assert.Equal(1, Running(blocked));
+
+        // A fader that locks while it scales lets go when it is turned off mid-way, and locks afresh when back
+        LockController locks = ElterenUtil.GetLockController();
+        CubeRotationControl control = GameObject.Find("Cube").GetComponent<CubeRotationControl>();
+        panel.EnableLockWhileChanging();
+        panel.gameObject.SetActive(false);
+        panel.gameObject.SetActive(true);
+        Assert.True(RunUntil(() => panel.IsMoving && locks.IsLocked, 1f));
+        control.RotationLocked = true;
+        UnityHost.Frames(5);
+        panel.gameObject.SetActive(false);
+        Assert.False(locks.IsLocked);
+        panel.gameObject.SetActive(true);
+        Assert.True(RunUntil(() => panel.IsFaceUp && !panel.IsMoving && !locks.IsLocked, 2f));
+
+        // Destroyed indicators hear no more of the cube
+        Object.Destroy(GameObject.Find("Indicators"));
+        UnityHost.Frame();
+        control.RotationLocked = false;
+        UnityHost.Frames(5);
+        Assert.DoesNotContain(UnityHost.Log, line => line.Contains("Coroutine couldn't be started"));
+        Assert.Empty(UnityHost.Exceptions);
+    }
+
+    static Waterfall Pour(Transform parent, Vector3 position)
+    {
+        var waterfall = Part<Waterfall>("Waterfall", parent, typeof(LineRenderer));
+        waterfall.transform.position = position;
+        waterfall.fallSpeed = 30f;
+        Make("TopSpray", waterfall.transform, typeof(ParticleSystem));
+        Make("Spray", Make("Bottom", waterfall.transform).transform, typeof(ParticleSystem));
+        return waterfall;
+    }
+
+    /// <summary>How many coroutines the behaviour has running, read from the stand-in's list of them.</summary>
+    static int Running(MonoBehaviour owner)
+    {
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
+        int count = 0;
+        foreach (Coroutine c in (System.Collections.Generic.List<Coroutine>)typeof(Coroutine).GetField("running", flags).GetValue(null))
+        {
+            count += typeof(Coroutine).GetField("owner", flags).GetValue(c) == (object)owner ? 1 : 0;
+        }
+        return count;
+    }
+
     static SwitchColor Paint(Color color)
     {
         var paint = ScriptableObject.CreateInstance<SwitchColor>();
