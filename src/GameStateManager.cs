@@ -146,6 +146,7 @@ public class GameStateManager : MonoBehaviour
 		}
 
 		// Subscribe to win state
+		levelComplete = false;
 		targetBeacon = levelConfig.TargetBeacon;
 		if (targetBeacon)
 		{
