@@ -132,7 +132,7 @@ public class Actor : MonoBehaviour, IPathingActor, ICheckConfig
         SetPathTarget(startWaypoint);
 
         // If there is no pathway to start, go back to end.
-        if (movement.NewPathFound() == true || pathingTo == startWaypoint)
+        if (movement.NewPathFound() == true)
         {
             movement.SavePath();
         }

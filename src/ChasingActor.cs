@@ -58,7 +58,7 @@ public class ChasingActor : MonoBehaviour, IPathingActor, ICheckConfig
             return;
         }
 
-        SetPathTarget(targetWaypoint);
+        movement.ActivateEndNode(targetWaypoint.TargetNode);
     }
 
     /// <summary>
