@@ -3,8 +3,8 @@
  * CameraManager with this zone's target, field of view, height and distance. In play mode Awake
  * finds the shared World Up transform, deletes the preview camera child and hides the zone's
  * meshes, and Start fetches the camera manager. Each player and zone pair gets its own owner ID.
- * The claim is released when a non-active player is in the zone or when the enter/exit count
- * returns to zero.
+ * The claim is released when a non-active player is in the zone, when the active player leaves it
+ * or when the enter/exit count returns to zero.
  */
 using UnityEngine;
 
@@ -167,7 +167,7 @@ public class CameraPositioner : MonoBehaviour, ICheckConfig
         if (collider.CompareTag("Player"))
         {
             meshCollisionCount--;
-            if (meshCollisionCount == 0)
+            if (meshCollisionCount == 0 || cameraManager.ActiveTransform == collider.transform)
             {
                 cameraManager.ClearCameraOwner(GetPositionerInstanceID(collider.transform));
             }

@@ -253,7 +253,10 @@ public class PlayerIcon : MonoBehaviour
         endPos.x = -128f;
 
         yield return StartCoroutine(TweenIcon(startPos, endPos));
-        playerIconGO.SetActive(false);
+        if (!isActive)
+        {
+            playerIconGO.SetActive(false);
+        }
     }
 
     private IEnumerator TweenIcon(Vector3 startPos, Vector3 endPos)

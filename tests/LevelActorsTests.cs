@@ -60,10 +60,32 @@ public class LevelActorsTests : TestWorld
     }
 
     [Fact]
+    public void J17_ACharacterWhoLeavesAndJoinsAgainAtOnceKeepsTheIconsShown()
+    {
+        GameObject prince = null;
+        PlayLevel(6, () =>
+        {
+            prince = Character("Prince", Row(5));
+            GameObject.Find("Cube Manager").GetComponent<PlayerManager>().playerGameObjects = new[] { GameObject.Find("Player"), prince };
+            var leave = Zone<CharacterTrigger>(Row(3));
+            leave.triggerType = CharacterTrigger.TriggerType.Deactivate;
+            Zone<CharacterTrigger>(Row(2)).playerCharacters = leave.playerCharacters = Zone<CharacterTrigger>(Row(4)).playerCharacters = new[] { prince };
+        });
+        GameObject princessIcon = GameObject.Find("Player").GetComponent<PlayerIcon>().PlayerIconGO, princeIcon = prince.GetComponent<PlayerIcon>().PlayerIconGO;
+
+        // The princess walks through join, leave and join triggers, one tile each: the icons slide out and back in
+        WalkTo(GameObject.Find("Player").transform, Row(4));
+        Assert.True(princessIcon.activeSelf && princeIcon.activeSelf);
+        Assert.Equal(0f, princeIcon.transform.GetChild(0).localPosition.x);
+        Assert.Empty(UnityHost.Exceptions);
+    }
+
+    [Fact]
     public void J18_NonPlayerCharactersWalkTheirRoutesAndTheKingSwoops()
     {
-        PathfindingNode[] a = null, b = null, c = null, d = null;
-        Movement actor = null, statue = null, chaser = null;
+        PathfindingNode[] a = null, b = null, c = null, d = null, e = null;
+        Movement actor = null, statue = null, chaser = null, diverter = null;
+        PathBlocker blocker = null;
         MirageActor mirage = null;
         CubeRotationControl target = null;
         Transform griffon = null;
@@ -79,12 +101,22 @@ public class LevelActorsTests : TestWorld
             statue.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
             SetField(statue.GetComponent<ActorStatue>(), "targetWaypoint", Waypoint(b[3]));
 
-            // A chaser sent off by the player entering its zone on tile 2
+            // An actor whose start waypoint is blocked once it has left it goes on from its divert waypoint to its end one
+            e = Island("Divert Island", new Vector3(0f, 0f, 24f), 4);
+            diverter = Walker("Diverter", e[0], typeof(Actor)).GetComponent<Movement>();
+            SetField(diverter.GetComponent<Actor>(), "startWaypoint", Waypoint(e[0]));
+            SetField(diverter.GetComponent<Actor>(), "divertWaypoint", Waypoint(e[2]));
+            SetField(diverter.GetComponent<Actor>(), "endWaypoint", Waypoint(e[3]));
+            Part<PathBlocker>("Start Blocker", null).blockedNode = e[0];
+
+            // A chaser sent off by the player entering its zone on tile 2, toward a waypoint a blocker holds until cleared
             c = Island("Chase Island", new Vector3(0f, 0f, 16f), 4);
             chaser = Walker("Chaser", c[0], typeof(ChasingActor)).GetComponent<Movement>();
             var chase = Zone<ChaseTrigger>(Row(2));
             SetField(chase, "targetWaypoint", Waypoint(c[3]));
             SetField(chaser.GetComponent<ChasingActor>(), "triggers", new[] { chase });
+            blocker = Part<PathBlocker>("Blocker", null);
+            blocker.blockedNode = c[3];
 
             // A mirage shown from tile 1 that walks off when the player reaches tile 3, then leaves a keeper behind
             d = Island("Mirage Island", new Vector3(0f, 0f, 20f), 4);
@@ -115,10 +147,15 @@ public class LevelActorsTests : TestWorld
         Assert.True(RunUntil(() => actor.CurrentNode == a[3]));
         Assert.True(RunUntil(() => actor.CurrentNode == a[0]));
         Assert.True(RunUntil(() => statue.CurrentNode == b[3]));
+        Assert.True(RunUntil(() => diverter.CurrentNode == e[3]));
         Assert.Same(c[0], chaser.CurrentNode);
         Assert.False(mirage.GetComponentInChildren<SkinnedMeshRenderer>().enabled);
 
+        // The chaser waits while its waypoint is blocked and sets off once a switch clears it
         TapTile(Row(2));
+        UnityHost.Frames(60);
+        Assert.Same(c[0], chaser.CurrentNode);
+        blocker.Activate();
         Assert.True(RunUntil(() => chaser.CurrentNode == c[3]));
         Assert.True(mirage.GetComponentInChildren<SkinnedMeshRenderer>().enabled);
         TapTile(Row(3));
@@ -174,6 +211,30 @@ public class LevelActorsTests : TestWorld
         // In the zone the camera frames its target with the zone's settings; out of it, it follows the player again
         WalkTo(player, Row(4));
         Assert.Equal(40f, camera.fieldOfView);
+        AssertLooksAt(camera, zone.FocusTransform.position, 14.1f);
+        WalkTo(player, Row(1));
+        AssertLooksAt(camera, player.position, 14.1f);
+        Assert.Empty(UnityHost.Exceptions);
+    }
+
+    [Fact]
+    public void J19_AZoneLetsTheCameraGoWhenTheActivePlayerLeavesItBeforeAnotherCharacterDoes()
+    {
+        CameraPositioner zone = null;
+        PlayLevel(6, () =>
+        {
+            GameObject prince = Character("Prince", Row(5));
+            GameObject.Find("Cube Manager").GetComponent<PlayerManager>().playerGameObjects = new[] { GameObject.Find("Player"), prince };
+            zone = Zone<CameraPositioner>(Row(4));
+            zone.GetComponent<BoxCollider>().size = new Vector3(5f, 1f, 1f);
+            zone.cameraHeight = zone.cameraDistance = 10f;
+            Make("Camera Target", zone.transform, typeof(CameraTarget)).transform.localPosition = new Vector3(0f, 0f, 4f);
+        });
+        Camera camera = Camera.main;
+        Transform player = GameObject.Find("Player").transform;
+
+        // The princess walks into the zone the prince stands in, which turns the view to its target, and out again
+        WalkTo(player, Row(3));
         AssertLooksAt(camera, zone.FocusTransform.position, 14.1f);
         WalkTo(player, Row(1));
         AssertLooksAt(camera, player.position, 14.1f);
