@@ -162,7 +162,7 @@ public class CameraCuller : MonoBehaviour
             // Debug-only features that disables culling or sets all cubes to be visible
             if (disableCulling)
             {
-                // Re-enables and restamps every chunk each frame while culling is off.
+                // Re-enables and restamps every chunk still there each frame while culling is off.
                 ShowAllCubes();
                 yield return null;
             }
@@ -280,8 +280,11 @@ public class CameraCuller : MonoBehaviour
         for (int r = 0; r < cameraCullingInfoList.Count; r++)
         {
             var targetCube = cameraCullingInfoList[r].CubeChunk;
-            targetCube.SetActive(true);
-            cameraCullingInfoList[r].CubeFrame = Time.frameCount;
+            if (targetCube != null)
+            {
+                targetCube.SetActive(true);
+                cameraCullingInfoList[r].CubeFrame = Time.frameCount;
+            }
         }
     }
 }

@@ -217,6 +217,7 @@ public class CameraManager : MonoBehaviour
 
         //variables
         cameraRotation = 45f;
+        cameraStartingRotation = 45f;
         focusTransform = null;
         activeTransform = null;
         focusModeOwnerID = 0;
@@ -359,7 +360,7 @@ public class CameraManager : MonoBehaviour
     /// <summary>
     /// Tries the current yaw plus 0, 45, …, 315 degrees and keeps a candidate only if it is closer
     /// to the target's rotation than the running best. The first baseline is the current
-    /// orientation's angle to the camera's own rotation. The yaw jumps rather than turning over
+    /// orientation's angle to the target's rotation. The yaw jumps rather than turning over
     /// time and is wrapped by a single 360 step, so 315 + 135 = 450 becomes 90.
     /// </summary>
     private void AlignCameraToTransform(Transform targetTransform)
@@ -367,7 +368,7 @@ public class CameraManager : MonoBehaviour
         // we want to check all possible positions relative to the current camera position and rotate between that range
         // get the closest rotation for the current camera position
         var currentWorldOrientation = Quaternion.AngleAxis(cameraRotation, worldUpTransform.up) * worldUpTransform.rotation;
-        float angle = Quaternion.Angle(currentWorldOrientation, transform.rotation);
+        float angle = Quaternion.Angle(currentWorldOrientation, targetTransform.rotation);
         float closestRotation = cameraRotation;
 
         // we don't want to rotate towards the target, we want to pop to the new position

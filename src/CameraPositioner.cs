@@ -51,7 +51,7 @@ public class CameraPositioner : MonoBehaviour, ICheckConfig
     private void Awake()
     {
         //our trigger is the child of our layout container
-        focusTransform = transform.Find("Camera Target").transform;
+        focusTransform = transform.Find("Camera Target");
 
         if (Application.isPlaying)
         {

@@ -13,6 +13,7 @@ public class FocusCamera : MonoBehaviour, ICheckConfig {
 	private int cameraHeight = 675;
 
 	private Transform mainCameraTransform;
+	private Vector3 startLocalPosition;
 	private bool dismissWindow;
 	private bool focusReady = false;
 
@@ -52,6 +53,7 @@ public class FocusCamera : MonoBehaviour, ICheckConfig {
 	void Awake() {
 		mainCameraTransform = DIGUtil.GetMainCamera().transform;
 		focusCamera = gameObject.GetComponent<Camera>();
+		startLocalPosition = transform.localPosition;
 		canvasGroup = focusImage.GetComponentInParent<CanvasGroup>();
 		focusUI = focusImage.transform.parent.gameObject;
 		focusCollider = gameObject.GetComponent<BoxCollider>();
@@ -238,7 +240,7 @@ public class FocusCamera : MonoBehaviour, ICheckConfig {
 
 		// Restore FocusCamera back to a Childof DIG and set it back to its original position
 		transform.SetParent(mainCameraTransform);
-		transform.position = Vector3.zero;
+		transform.localPosition = startLocalPosition;
 
 		focusCollider.enabled = false;
 		focusCamera.enabled = false;

@@ -10,6 +10,7 @@ public class KingFlight : MonoBehaviour, ICheckConfig
     // Circle flight settings
     [Range(5f, 500f)]
     public float flightRadius = 100f;
+    // Degrees per frame at 60 frames a second
     [Range(0.1f, 3f)]
     public float flightSpeed = 0.6f;
 
@@ -91,7 +92,7 @@ public class KingFlight : MonoBehaviour, ICheckConfig
 
     private void RotateKing()
     {
-        king.RotateAround(transform.position, Vector3.up, flightSpeed);
+        king.RotateAround(transform.position, Vector3.up, flightSpeed * 60f * Time.deltaTime);
     }
 
     private void SwoopKingIn()

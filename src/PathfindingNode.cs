@@ -300,7 +300,7 @@ public class PathfindingNode : MonoBehaviour, ICheckConfig
             PathfindingNode pfNode = pathNeighbors[i];
             if (pfNode.isRestricted)
             {
-                return;
+                continue;
             }
 
             float sqrDistance = DIGUtil.DistanceSquared(transform.position, pfNode.transform.position);

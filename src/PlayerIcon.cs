@@ -54,10 +54,10 @@ public class PlayerIcon : MonoBehaviour
 
         if (!playerIconsGO)
         {
-            Debug.LogWarning("PlayerIcon: Not Created. " + "Player Icons is missing and required in LevelMaster.");
+            Debug.LogWarning("PlayerIcon: Created outside the UI. " + "Player Icons is missing and required in LevelMaster.");
         }
 
-        playerIconGO = (GameObject)Object.Instantiate(playerIconPrefab, playerIconsGO.transform);
+        playerIconGO = (GameObject)Object.Instantiate(playerIconPrefab, playerIconsGO ? playerIconsGO.transform : null);
         playerIconGO.name = name + " Icon";
 
         if (playerIconsGO != null)
