@@ -105,6 +105,30 @@ public class NetworkTests : TestWorld, IDisposable
     }
 
     [Fact]
+    public void J26_AReportWhosePostGetsNoAnswerIsPostedAgainOnceItTimesOut()
+    {
+        TestServer.UseConfig("", true);
+        UnityHost.RegisterScene(Constants.SCENE_LEVEL_MASTER, () =>
+        {
+            GameScenes.BuildLevelMaster();
+            GameScenes.SetField(GameObject.Find("Feedback").GetComponent<EasyFeedback.FeedbackForm>(), "boardURL", server.url + "board/cards");
+        });
+        SceneManager.LoadScene(Constants.SCENE_LEVEL_MASTER);
+        UnityHost.Frames(2);
+        server.held = 1;
+
+        var feedback = UnityEngine.Object.FindObjectOfType<EasyFeedback.FeedbackForm>();
+        feedback.Show();
+        feedback.Submit();
+        Assert.True(TestServer.Pump(() => server.Bodies("/board/cards").Length == 1));
+        UnityHost.Frames(15 * 60);
+
+        Assert.True(TestServer.Pump(() => server.Bodies("/board/cards").Length == 2 && UnityHost.WebRequestsInFlight == 0));
+        Assert.DoesNotContain(UnityHost.Log, l => l.Contains("Unable to post the report"));
+        Assert.Empty(UnityHost.Exceptions);
+    }
+
+    [Fact]
     public void J26_ShippedConfigHidesTheFeedbackForm()
     {
         UnityHost.RegisterScene(Constants.SCENE_LEVEL_MASTER, GameScenes.BuildLevelMaster);

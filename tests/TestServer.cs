@@ -20,6 +20,8 @@ public sealed class TestServer : IDisposable
 
     public readonly string url;
     public string answer = "";
+    /// <summary>How many of the next requests are kept and left unanswered, as by a server that does not respond.</summary>
+    public int held;
 
     public TestServer()
     {
@@ -40,6 +42,11 @@ public sealed class TestServer : IDisposable
             try { context = await listener.GetContextAsync(); } catch { return; }
             string body = new StreamReader(context.Request.InputStream).ReadToEnd();
             lock (received) received.Add(new KeyValuePair<string, string>(context.Request.Url.AbsolutePath, body));
+            if (held > 0)
+            {
+                held--;
+                continue;
+            }
             byte[] bytes = Encoding.UTF8.GetBytes(answer);
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();

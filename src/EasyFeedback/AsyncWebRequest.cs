@@ -28,7 +28,7 @@ namespace EasyFeedback
         public IEnumerator Post(string uri, WWWForm data, Action<UnityWebRequest, Exception> onFinished = null)
         {
             Request = UnityWebRequest.Post(uri, data);
-            yield return sendRequest();
+            yield return sendRequest(() => UnityWebRequest.Post(uri, data));
             if (onFinished != null)
             {
                 onFinished(Request, UploadException);
@@ -38,14 +38,14 @@ namespace EasyFeedback
         public IEnumerator Get(string uri, Action<UnityWebRequest, Exception> onFinished = null)
         {
             Request = UnityWebRequest.Get(uri);
-            yield return sendRequest();
+            yield return sendRequest(() => UnityWebRequest.Get(uri));
             if (onFinished != null)
             {
                 onFinished(Request, UploadException);
             }
         }
 
-        private IEnumerator sendRequest()
+        private IEnumerator sendRequest(Func<UnityWebRequest> newRequest)
         {
             // Attempts is decremented on the instance itself, so the default of 3 allows at most
             // three passes.
@@ -69,16 +69,23 @@ namespace EasyFeedback
                 while (!op.isDone && elapsedTime < Timeout)
                 {
                     yield return new WaitForEndOfFrame();
-                    // Time.deltaTime is scaled game time, so the timeout stretches or halts with
-                    // Time.timeScale.
-                    elapsedTime += Time.deltaTime;
+                    // Unscaled time, so the timeout runs on while Time.timeScale is zero.
+                    elapsedTime += Time.unscaledDeltaTime;
                 }
 
                 if (op.isDone)
                 {
-                    // Only a finished operation stops the loop; after a timeout the request is
-                    // sent again while attempts remain.
+                    // Only a finished operation stops the loop; after a timeout a new request is
+                    // sent while attempts remain.
                     yield break;
+                }
+
+                // A request is sent only once: the timed-out one is aborted, and the next attempt
+                // sends a new one.
+                Request.Abort();
+                if (Attempts > 0)
+                {
+                    Request = newRequest();
                 }
             }
         }

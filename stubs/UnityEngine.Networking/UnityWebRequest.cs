@@ -17,7 +17,9 @@ namespace UnityEngine.Networking
         internal static int inFlight;
 
         readonly List<KeyValuePair<string, string>> requestHeaders = new List<KeyValuePair<string, string>>();
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
         AsyncOperation operation;
+        int finished;
 
         public UnityWebRequest()
         {
@@ -98,6 +100,16 @@ namespace UnityEngine.Networking
             return operation;
         }
 
+        /// <summary>Halts a request in progress: it is done at once, with the system error "User Aborted".</summary>
+        public void Abort()
+        {
+            if (operation != null)
+            {
+                cancel.Cancel();
+                Finish(0, null, "User Aborted", true);
+            }
+        }
+
         HttpRequestMessage BuildMessage()
         {
             var message = new HttpRequestMessage(new HttpMethod(method), new Uri(url, UriKind.Absolute));
@@ -124,9 +136,9 @@ namespace UnityEngine.Networking
         {
             try
             {
-                using (HttpResponseMessage response = await client.SendAsync(message))
+                using (HttpResponseMessage response = await client.SendAsync(message, cancel.Token))
                 {
-                    byte[] body = await response.Content.ReadAsByteArrayAsync();
+                    byte[] body = await response.Content.ReadAsByteArrayAsync(cancel.Token);
                     int code = (int)response.StatusCode;
                     string httpError = code >= 400 ? "HTTP/1.1 " + code + " " + response.ReasonPhrase : null;
                     Finish(code, body, httpError, false);
@@ -144,6 +156,10 @@ namespace UnityEngine.Networking
 
         void Finish(long code, byte[] body, string errorText, bool systemError)
         {
+            if (Interlocked.Exchange(ref finished, 1) == 1)
+            {
+                return;
+            }
             responseCode = code;
             error = errorText;
             isError = systemError;

@@ -5,6 +5,7 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
         public static float smoothDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static int frameCount { get; internal set; }
@@ -13,6 +14,7 @@ namespace UnityEngine
         internal static void Advance(float dt)
         {
             deltaTime = dt * timeScale;
+            unscaledDeltaTime = dt;
             time += deltaTime;
             realtimeSinceStartup += dt;
             smoothDeltaTime = frameCount == 0 ? deltaTime : smoothDeltaTime * 0.8f + deltaTime * 0.2f;
@@ -21,7 +23,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = smoothDeltaTime = realtimeSinceStartup = 0f;
+            time = deltaTime = unscaledDeltaTime = smoothDeltaTime = realtimeSinceStartup = 0f;
             frameCount = 0;
             timeScale = 1f;
         }
