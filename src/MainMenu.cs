@@ -59,7 +59,7 @@ public class MainMenu : MonoBehaviour, ICheckConfig
 
         StartCoroutine(UITweens.FadeCanvasOut(backgroundCanvasGroup, 2f, () =>
         {
-            backgroundCanvasGroup.blocksRaycasts = true;
+            backgroundCanvasGroup.blocksRaycasts = false;
         }));
     }
 

@@ -28,6 +28,18 @@ public class SettingsTests : TestWorld
     }
 
     [Fact]
+    public void J2_MainMenuBackgroundFadesOutAndNoLongerCatchesClicks()
+    {
+        MenuScenes.RegisterMainMenu();
+        MainMenu menu = MenuScenes.StartMainMenu();
+
+        Assert.True(RunUntil(() => menu.backgroundCanvasGroup.alpha == 0f, 5f));
+        UnityHost.Frames(2);
+        Assert.False(menu.backgroundCanvasGroup.blocksRaycasts);
+        Assert.Empty(UnityHost.Exceptions);
+    }
+
+    [Fact]
     public void J4_MainMenuSettingsTogglesMuteAndKeepTheChoice()
     {
         MenuScenes.RegisterMainMenu();
