@@ -104,6 +104,7 @@ public class StoryViewer : MonoBehaviour
             if (levelConfigPos == levelConfigs.Count - 1)
             {
                 SceneLoader.Instance.LoadScene("OutroVideo");
+                yield break;
             }
 
             levelConfigPos++;

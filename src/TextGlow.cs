@@ -18,6 +18,7 @@ public class TextGlow : MonoBehaviour {
 
     public void Glow()
     {
+        StopAllCoroutines();
         StartCoroutine(GlowOn());
     }
 
