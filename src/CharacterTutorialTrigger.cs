@@ -12,6 +12,8 @@ public class CharacterTutorialTrigger : MonoBehaviour
     
     public Animator animator;
 
+    private Button playerIcon;
+
     private void Start()
     {
         if (tutorialIcon != null)
@@ -24,14 +26,14 @@ public class CharacterTutorialTrigger : MonoBehaviour
     {
         CharacterTrigger charTrigger = GetComponent<CharacterTrigger>();
         // Uses the first character of a sibling CharacterTrigger, which must list at least one;
-        // otherwise uses the object that entered.
+        // otherwise uses the object that entered. One without a PlayerIcon shows no hint.
         GameObject player = charTrigger != null ? charTrigger.playerCharacters[0].gameObject : collider.gameObject;
-        Button playerIcon = player.GetComponent<PlayerIcon>().PlayerIconGO.GetComponent<Button>();
-        playerIcon.onClick.AddListener(() =>
+        if (player.GetComponent<PlayerIcon>() == null)
         {
-            StopTutorial();
             return;
-        });
+        }
+        playerIcon = player.GetComponent<PlayerIcon>().PlayerIconGO.GetComponent<Button>();
+        playerIcon.onClick.AddListener(StopTutorial);
 
         if (animator != null)
         {
@@ -43,6 +45,10 @@ public class CharacterTutorialTrigger : MonoBehaviour
     private void OnTriggerExit(Collider collider)
     {
         StopTutorial();
+        if (playerIcon != null)
+        {
+            playerIcon.onClick.RemoveListener(StopTutorial);
+        }
         gameObject.SetActive(false);
     }
 

@@ -15,8 +15,8 @@ public class TutorialTrigger : MonoBehaviour {
 
     void Start() {
         mainCamera = Camera.main;
-        iconRectTransform = tutorialIcon.GetComponent<RectTransform>();
         if(tutorialIcon != null) {
+            iconRectTransform = tutorialIcon.GetComponent<RectTransform>();
             animator = tutorialIcon.GetComponent<Animator>();
         }
         if(targetCube != null) {
@@ -41,8 +41,16 @@ public class TutorialTrigger : MonoBehaviour {
     }
 
     void OnTriggerExit(Collider collider) {
-        animator.SetBool("tutorialStart", false);
-        playing = false;
+        if(animator != null) {
+            animator.SetBool("tutorialStart", false);
+            playing = false;
+        }
+    }
+
+    void OnDestroy() {
+        if(targetCube != null) {
+            targetCube.GetComponentInParent<CubeRotationControl>().OnRotationCompleted -= StopTutorial;
+        }
     }
 
     void StopTutorial() {
