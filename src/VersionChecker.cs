@@ -40,6 +40,7 @@ public class VersionChecker : MonoBehaviour {
                 DIGUtil.LogWarning("ERROR: Unable to parse latest version number:" + www.downloadHandler.text, transform);
             }
         }
+        www.Dispose();
     }
 
     IEnumerator ShowWindow() {

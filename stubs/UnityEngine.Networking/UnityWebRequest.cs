@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         internal static int inFlight;
@@ -108,6 +108,12 @@ namespace UnityEngine.Networking
                 cancel.Cancel();
                 Finish(0, null, "User Aborted", true);
             }
+        }
+
+        /// <summary>Releases the request; the stand-in holds no native handles, so it only ends one in progress.</summary>
+        public void Dispose()
+        {
+            Abort();
         }
 
         HttpRequestMessage BuildMessage()
