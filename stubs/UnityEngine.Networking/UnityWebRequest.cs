@@ -11,13 +11,15 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         internal static int inFlight;
 
         readonly List<KeyValuePair<string, string>> requestHeaders = new List<KeyValuePair<string, string>>();
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
         AsyncOperation operation;
+        int finished;
 
         public UnityWebRequest()
         {
@@ -98,6 +100,22 @@ namespace UnityEngine.Networking
             return operation;
         }
 
+        /// <summary>Halts a request in progress: it is done at once, with the system error "User Aborted".</summary>
+        public void Abort()
+        {
+            if (operation != null)
+            {
+                cancel.Cancel();
+                Finish(0, null, "User Aborted", true);
+            }
+        }
+
+        /// <summary>Releases the request; the stand-in holds no native handles, so it only ends one in progress.</summary>
+        public void Dispose()
+        {
+            Abort();
+        }
+
         HttpRequestMessage BuildMessage()
         {
             var message = new HttpRequestMessage(new HttpMethod(method), new Uri(url, UriKind.Absolute));
@@ -124,9 +142,9 @@ namespace UnityEngine.Networking
         {
             try
             {
-                using (HttpResponseMessage response = await client.SendAsync(message))
+                using (HttpResponseMessage response = await client.SendAsync(message, cancel.Token))
                 {
-                    byte[] body = await response.Content.ReadAsByteArrayAsync();
+                    byte[] body = await response.Content.ReadAsByteArrayAsync(cancel.Token);
                     int code = (int)response.StatusCode;
                     string httpError = code >= 400 ? "HTTP/1.1 " + code + " " + response.ReasonPhrase : null;
                     Finish(code, body, httpError, false);
@@ -144,6 +162,10 @@ namespace UnityEngine.Networking
 
         void Finish(long code, byte[] body, string errorText, bool systemError)
         {
+            if (Interlocked.Exchange(ref finished, 1) == 1)
+            {
+                return;
+            }
             responseCode = code;
             error = errorText;
             isError = systemError;
