@@ -66,12 +66,8 @@ public class NetworkTests : TestWorld, IDisposable
     [Fact]
     public void J26_SubmittedFeedbackArrivesAsACardTitledFromReportTitleWithItsFieldsAsSections()
     {
-        TestServer.UseConfig("", true);
-        UnityHost.RegisterScene(Constants.SCENE_LEVEL_MASTER, () =>
+        var feedback = LoadFeedbackForm(form =>
         {
-            GameScenes.BuildLevelMaster();
-            var form = GameObject.Find("Feedback");
-            GameScenes.SetField(form.GetComponent<EasyFeedback.FeedbackForm>(), "boardURL", server.url + "board/cards");
             GameScenes.Make("Title", form.transform, typeof(RectTransform), typeof(InputField), typeof(EasyFeedback.ReportTitle));
             var steps = GameScenes.Make("Steps", form.transform, typeof(RectTransform), typeof(InputField), typeof(EasyFeedback.ReportField));
             steps.GetComponent<EasyFeedback.ReportField>().SectionTitle = "Steps";
@@ -80,10 +76,6 @@ public class NetworkTests : TestWorld, IDisposable
             description.GetComponent<EasyFeedback.ReportField>().SectionTitle = "Description";
             description.GetComponent<EasyFeedback.ReportField>().SortOrder = 1;
         });
-        SceneManager.LoadScene(Constants.SCENE_LEVEL_MASTER);
-        UnityHost.Frames(2);
-
-        var feedback = UnityEngine.Object.FindObjectOfType<EasyFeedback.FeedbackForm>();
         Assert.True(feedback.gameObject.activeInHierarchy);
         feedback.Show();
         GameObject.Find("Title").GetComponent<InputField>().text = "Cube stuck & spinning";
@@ -107,17 +99,8 @@ public class NetworkTests : TestWorld, IDisposable
     [Fact]
     public void J26_AReportWhosePostGetsNoAnswerIsPostedAgainOnceItTimesOut()
     {
-        TestServer.UseConfig("", true);
-        UnityHost.RegisterScene(Constants.SCENE_LEVEL_MASTER, () =>
-        {
-            GameScenes.BuildLevelMaster();
-            GameScenes.SetField(GameObject.Find("Feedback").GetComponent<EasyFeedback.FeedbackForm>(), "boardURL", server.url + "board/cards");
-        });
-        SceneManager.LoadScene(Constants.SCENE_LEVEL_MASTER);
-        UnityHost.Frames(2);
+        var feedback = LoadFeedbackForm(form => { });
         server.held = 1;
-
-        var feedback = UnityEngine.Object.FindObjectOfType<EasyFeedback.FeedbackForm>();
         feedback.Show();
         feedback.Submit();
         Assert.True(TestServer.Pump(() => server.Bodies("/board/cards").Length == 1));
@@ -126,6 +109,22 @@ public class NetworkTests : TestWorld, IDisposable
         Assert.True(TestServer.Pump(() => server.Bodies("/board/cards").Length == 2 && UnityHost.WebRequestsInFlight == 0));
         Assert.DoesNotContain(UnityHost.Log, l => l.Contains("Unable to post the report"));
         Assert.Empty(UnityHost.Exceptions);
+    }
+
+    /// <summary>Loads LevelMaster with the feedback form enabled and posting to the test server, the given fields under it.</summary>
+    EasyFeedback.FeedbackForm LoadFeedbackForm(Action<GameObject> addFields)
+    {
+        TestServer.UseConfig("", true);
+        UnityHost.RegisterScene(Constants.SCENE_LEVEL_MASTER, () =>
+        {
+            GameScenes.BuildLevelMaster();
+            var form = GameObject.Find("Feedback");
+            GameScenes.SetField(form.GetComponent<EasyFeedback.FeedbackForm>(), "boardURL", server.url + "board/cards");
+            addFields(form);
+        });
+        SceneManager.LoadScene(Constants.SCENE_LEVEL_MASTER);
+        UnityHost.Frames(2);
+        return UnityEngine.Object.FindObjectOfType<EasyFeedback.FeedbackForm>();
     }
 
     [Fact]
