@@ -85,8 +85,8 @@ public class PlayerIcon : MonoBehaviour
 
         if (enabledIconSprite != null && disabledIconSprite != null)
         {
-            iconEnabledImage.rectTransform.sizeDelta = new Vector2(128f, 128f);
-            iconDisabledImage.rectTransform.sizeDelta = new Vector2(128f, 128f);
+            iconEnabledImage.rectTransform.sizeDelta = new Vector2(Constants.PLAYER_SELECT_ICON_SIZE, Constants.PLAYER_SELECT_ICON_SIZE);
+            iconDisabledImage.rectTransform.sizeDelta = new Vector2(Constants.PLAYER_SELECT_ICON_SIZE, Constants.PLAYER_SELECT_ICON_SIZE);
         }
         else
         {
@@ -170,7 +170,7 @@ public class PlayerIcon : MonoBehaviour
             Color fadeColor = iconEnabledImage.color;
             while (fadeColor.a > 0f)
             {
-                fadeColor.a -= 0.025f;
+                fadeColor.a -= Constants.PLAYER_ICON_FADE_RATE;
                 iconEnabledImage.color = fadeColor;
                 yield return null;
             }
@@ -186,7 +186,7 @@ public class PlayerIcon : MonoBehaviour
             Color fadeColor = iconEnabledImage.color;
             while (fadeColor.a < 1f)
             {
-                fadeColor.a += 0.025f;
+                fadeColor.a += Constants.PLAYER_ICON_FADE_RATE;
                 iconEnabledImage.color = fadeColor;
                 yield return null;
             }
@@ -227,10 +227,10 @@ public class PlayerIcon : MonoBehaviour
             iconDisabledImage.color = lastColor;
 
             Vector3 startPos = imagesRectTransform.localPosition;
-            startPos.x = -128f;
+            startPos.x = Constants.PLAYER_ICON_OFFSCREEN_X;
 
             Vector3 endPos = imagesRectTransform.localPosition;
-            endPos.x = 0;
+            endPos.x = Constants.PLAYER_ICON_ONSCREEN_X;
             yield return StartCoroutine(TweenIcon(startPos, endPos));
         }
     }
@@ -238,7 +238,7 @@ public class PlayerIcon : MonoBehaviour
     public void HideIcon()
     {
         Vector3 icon = imagesRectTransform.localPosition;
-        icon.x = -128f;
+        icon.x = Constants.PLAYER_ICON_OFFSCREEN_X;
         imagesRectTransform.localPosition = icon;
         playerIconGO.SetActive(false);
         iconButton.interactable = false;
@@ -250,7 +250,7 @@ public class PlayerIcon : MonoBehaviour
 
         Vector3 startPos = imagesRectTransform.localPosition;
         Vector3 endPos = imagesRectTransform.localPosition;
-        endPos.x = -128f;
+        endPos.x = Constants.PLAYER_ICON_OFFSCREEN_X;
 
         yield return StartCoroutine(TweenIcon(startPos, endPos));
         if (!isActive)
@@ -261,7 +261,7 @@ public class PlayerIcon : MonoBehaviour
 
     private IEnumerator TweenIcon(Vector3 startPos, Vector3 endPos)
     {
-        float time = .75f;
+        float time = Constants.PLAYER_ICON_TWEEN_DURATION;
         float timer = 0f;
         while (timer < time)
         {
