@@ -57,7 +57,7 @@ public class MainMenu : MonoBehaviour, ICheckConfig
         yield return new WaitForSeconds(0.3f);
         mainView.Unpause();
 
-        StartCoroutine(UITweens.FadeCanvasOut(backgroundCanvasGroup, 2f, () =>
+        StartCoroutine(UITweens.FadeCanvasOut(backgroundCanvasGroup, Constants.MAIN_MENU_FADE_DURATION, () =>
         {
             backgroundCanvasGroup.blocksRaycasts = false;
         }));
@@ -187,7 +187,7 @@ public class MainMenu : MonoBehaviour, ICheckConfig
     public void OnPlayClick()
     {
         overlayCanvasGroup.blocksRaycasts = true;
-        StartCoroutine(UITweens.FadeCanvasIn(overlayCanvasGroup, 2f, () =>
+        StartCoroutine(UITweens.FadeCanvasIn(overlayCanvasGroup, Constants.MAIN_MENU_FADE_DURATION, () =>
          {
              PlayGame();
          }));
@@ -198,7 +198,7 @@ public class MainMenu : MonoBehaviour, ICheckConfig
     public void OnContinueClick()
     {
         overlayCanvasGroup.blocksRaycasts = true;
-        StartCoroutine(UITweens.FadeCanvasIn(overlayCanvasGroup, 2f, () =>
+        StartCoroutine(UITweens.FadeCanvasIn(overlayCanvasGroup, Constants.MAIN_MENU_FADE_DURATION, () =>
          {
              ContinueGame();
          }));
@@ -209,7 +209,7 @@ public class MainMenu : MonoBehaviour, ICheckConfig
     public void OnLevelSelectClick()
     {
         overlayCanvasGroup.blocksRaycasts = true;
-        StartCoroutine(UITweens.FadeCanvasIn(overlayCanvasGroup, 2f, () =>
+        StartCoroutine(UITweens.FadeCanvasIn(overlayCanvasGroup, Constants.MAIN_MENU_FADE_DURATION, () =>
          {
              LevelSelect();
          }));
@@ -238,7 +238,7 @@ public class MainMenu : MonoBehaviour, ICheckConfig
     public void OnStoryClick()
     {
         overlayCanvasGroup.blocksRaycasts = true;
-        StartCoroutine(UITweens.FadeCanvasIn(overlayCanvasGroup, 2f, () =>
+        StartCoroutine(UITweens.FadeCanvasIn(overlayCanvasGroup, Constants.MAIN_MENU_FADE_DURATION, () =>
          {
              StoryViewer();
          }));
