@@ -24,7 +24,7 @@ public class Actor : MonoBehaviour, IPathingActor, ICheckConfig
     void Awake()
     {
         movement = GetComponent<Movement>();
-        gameObject.layer = 11; // Interact Layer
+        gameObject.layer = Constants.LAYER_ID_ACTOR; // Interact Layer
     }
 
     void Start()

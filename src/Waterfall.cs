@@ -294,7 +294,7 @@ public class Waterfall : MonoBehaviour, ICheckConfig {
         RaycastHit hit;
         float fallDistance = WATERFALL_MAX_FALL_DISTANCE;
         Vector3 sprayPos = GetCastPosition();
-        if (Physics.Raycast(sprayPos, -transform.up, out hit, fallDistance, 1024)) {
+        if (Physics.Raycast(sprayPos, -transform.up, out hit, fallDistance, Constants.LAYER_MASK_MOVEMENT)) {
             grounded = true;
             return hit.point;
         }
@@ -359,7 +359,7 @@ public class Waterfall : MonoBehaviour, ICheckConfig {
     private bool BlockedByCube() {
         Vector3 startPoint = GetCastPosition() + WATERFALL_BLOCKED_RAYCAST_SINK_DEPTH * -transform.up + WATERFALL_BLOCKED_RAYCAST_SINK_DEPTH * transform.forward;
 
-        RaycastHit[] hits = Physics.RaycastAll(startPoint, -transform.forward, WATERFALL_BLOCKED_RAYCAST_DISTANCE_FORWARD, 1024);
+        RaycastHit[] hits = Physics.RaycastAll(startPoint, -transform.forward, WATERFALL_BLOCKED_RAYCAST_DISTANCE_FORWARD, Constants.LAYER_MASK_MOVEMENT);
 
         if (hits.Length >= 2) {
             return true;
