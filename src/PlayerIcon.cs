@@ -237,9 +237,9 @@ public class PlayerIcon : MonoBehaviour
 
     public void HideIcon()
     {
-        Vector3 icon = imagesRectTransform.localPosition;
-        icon.x = Constants.PLAYER_ICON_OFFSCREEN_X;
-        imagesRectTransform.localPosition = icon;
+        Vector3 iconPosition = imagesRectTransform.localPosition;
+        iconPosition.x = Constants.PLAYER_ICON_OFFSCREEN_X;
+        imagesRectTransform.localPosition = iconPosition;
         playerIconGO.SetActive(false);
         iconButton.interactable = false;
     }

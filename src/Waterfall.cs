@@ -76,9 +76,9 @@ public class Waterfall : MonoBehaviour, ICheckConfig {
     #region Initialization
 
     private void Awake() {
-        Transform test = transform.Find("Cube");
-        if (test) {
-            test.gameObject.SetActive(false);
+        Transform cube = transform.Find("Cube");
+        if (cube) {
+            cube.gameObject.SetActive(false);
         }
         rotationControl = DIGUtil.FindParentWithTag(transform, "Cube").GetComponent<CubeRotationControl>();
 
