@@ -7,8 +7,6 @@ public class Attractor : MonoBehaviour
 {
     void Start()
     {
-        MeshRenderer renderer = GetComponent<MeshRenderer>();
-
-        renderer.enabled = false;
+        GetComponent<MeshRenderer>().enabled = false;
     }
 }
