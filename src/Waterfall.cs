@@ -188,7 +188,7 @@ public class Waterfall : MonoBehaviour, ICheckConfig {
     #region Event Response
 
     /// <summary>
-    /// In the shown code this is the only place the poll loop is started.
+    /// This is the only place the poll loop is started.
     /// </summary>
     private void Activate() {
         waterfallFSM.CheckState();
