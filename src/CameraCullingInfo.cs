@@ -68,9 +68,9 @@ public class CameraCullingInfo
 
 public class CameraCullingDistances
 {
-    public float min = -0.4f;
-    public float max = 1.4f;
-    public float rearDepth = -20f;
+    public float min = Constants.CAMERA_CULLER_FRUSTUM_MIN_DEFAULT;
+    public float max = Constants.CAMERA_CULLER_FRUSTUM_MAX_DEFAULT;
+    public float rearDepth = Constants.CAMERA_CULLER_FRUSTUM_DEPTH_DEFAULT;
 
     public CameraCullingDistances(float newMin, float newMax, float newRearDepth)
     {

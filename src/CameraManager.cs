@@ -66,27 +66,27 @@ public class CameraManager : MonoBehaviour
 
     /* These are all of the public variables that are loaded in from level data */
     [Header("Camera Settings - Set in Level Config")]
-    [Range(20, 100)]
-    private int cameraFieldOfView = 60;
+    [Range(Constants.CAMERA_FOV_MIN, Constants.CAMERA_FOV_MAX)]
+    private int cameraFieldOfView = Constants.CAMERA_FOV;
 
     //height above destination pt of camera
-    [Range(1.0f, 80.0f)]
-    private float cameraFollowHeight = 20f;
+    [Range(Constants.CAMERA_HEIGHT_MIN, Constants.CAMERA_HEIGHT_MAX)]
+    private float cameraFollowHeight = Constants.CAMERA_HEIGHT;
 
     //adjust the distance of the camera
 
-    [Range(1.0f, 80.0f)]
-    private float cameraFollowDistance = 20f;
+    [Range(Constants.CAMERA_DISTANCE_MIN, Constants.CAMERA_DISTANCE_MAX)]
+    private float cameraFollowDistance = Constants.CAMERA_DISTANCE;
 
     //adjust the camera's angle around the focus horizontally
 
-    private float cameraRotation = 45f;
+    private float cameraRotation = Constants.CAMERA_ROTATION_STARTING_OFFSET;
 
     /// <summary>
     /// Yaw added to the world orientation marker: 0 when cameraRotation is a multiple of 90,
     /// otherwise 45.
     /// </summary>
-    private float cameraStartingRotation = 45f;
+    private float cameraStartingRotation = Constants.CAMERA_ROTATION_STARTING_OFFSET;
 
     //setters/getters
 
@@ -216,17 +216,17 @@ public class CameraManager : MonoBehaviour
         worldOrientationTransform.eulerAngles = Vector3.zero;
 
         //variables
-        cameraRotation = 45f;
-        cameraStartingRotation = 45f;
+        cameraRotation = Constants.CAMERA_ROTATION_STARTING_OFFSET;
+        cameraStartingRotation = Constants.CAMERA_ROTATION_STARTING_OFFSET;
         focusTransform = null;
         activeTransform = null;
         focusModeOwnerID = 0;
         isShaking = false;
         isPaused = false;
 
-        cameraFieldOfView = 60;
-        cameraFollowHeight = 20f;
-        cameraFollowDistance = 20f;
+        cameraFieldOfView = Constants.CAMERA_FOV;
+        cameraFollowHeight = Constants.CAMERA_HEIGHT;
+        cameraFollowDistance = Constants.CAMERA_DISTANCE;
     }
 
     public void PositionCameraAtStart()
@@ -350,7 +350,7 @@ public class CameraManager : MonoBehaviour
     {
         // is the camera tilted relative to world up?
         // as the player's world up changes, we need to make sure the camera gets tilted with it
-        cameraStartingRotation = 45f;
+        cameraStartingRotation = Constants.CAMERA_ROTATION_STARTING_OFFSET;
         if ((int)cameraRotation % 90 == 0)
         {
             cameraStartingRotation = 0f;
@@ -444,7 +444,7 @@ public class CameraManager : MonoBehaviour
     public void RotateCameraLeft()
     {
         // For example, 45 - 90 = -45 wraps to 315.
-        cameraRotation -= 90f;
+        cameraRotation -= Constants.CAMERA_ROTATION_INCREMENT;
         if (cameraRotation > 360)
         {
             cameraRotation -= 360;
@@ -458,7 +458,7 @@ public class CameraManager : MonoBehaviour
     public void RotateCameraRight()
     {
         // For example, 315 + 90 = 405 wraps to 45.
-        cameraRotation += 90f;
+        cameraRotation += Constants.CAMERA_ROTATION_INCREMENT;
         if (cameraRotation > 360)
         {
             cameraRotation -= 360;
@@ -511,17 +511,17 @@ public class CameraManager : MonoBehaviour
     {
         // A move of world up beyond tolerance 0.5 since last frame triggers a new yaw choice.
         // lastWorldUp is only updated further down, after both look-at calls have used it.
-        if (!DIGUtil.AreVectorsEqual(lastWorldUp, worldUpTransform.up, 0.5f))
+        if (!DIGUtil.AreVectorsEqual(lastWorldUp, worldUpTransform.up, Constants.CAMERA_UP_VECTORS_MATCH_THRESHOLD))
         {
             SetBestNewCameraRotation();
         }
 
         // clamp our camera values just in case we're out of bounds
-        cameraFollowHeight = Mathf.Clamp(cameraFollowHeight, 1, 80);
+        cameraFollowHeight = Mathf.Clamp(cameraFollowHeight, Constants.CAMERA_HEIGHT_MIN, Constants.CAMERA_HEIGHT_MAX);
         // Zone-supplied values outside 1 to 80 units or 20 to 100 degrees are pulled back into
         // range every frame.
-        cameraFollowDistance = Mathf.Clamp(cameraFollowDistance, 1, 80);
-        mainCamera.fieldOfView = Mathf.Clamp(cameraFieldOfView, 20, 100);
+        cameraFollowDistance = Mathf.Clamp(cameraFollowDistance, Constants.CAMERA_DISTANCE_MIN, Constants.CAMERA_DISTANCE_MAX);
+        mainCamera.fieldOfView = Mathf.Clamp(cameraFieldOfView, Constants.CAMERA_FOV_MIN, Constants.CAMERA_FOV_MAX);
 
         // Yaws the world up rotation by cameraRotation; its up and back axes place the goal
         // relative to the tracked point.
@@ -547,7 +547,7 @@ public class CameraManager : MonoBehaviour
 
         // the distance calculations to change the look at
         // are buttery smooth. Grow your distances to match
-        focusTrackingTransform.LookAt(trackingTransform.position + (1.5f * lastWorldUp), lastWorldUp);
+        focusTrackingTransform.LookAt(trackingTransform.position + (Constants.CAMERA_LOOK_AT_OFFSET_AMOUNT * lastWorldUp), lastWorldUp);
 
         // cache the last world up
         lastWorldUp = worldUpTransform.up;
@@ -560,13 +560,13 @@ public class CameraManager : MonoBehaviour
         float dampening = cameraLerpCurve.Evaluate(Mathf.Max(distanceFromTarget, angleFromTarget));
         // A curve value of 0.1 becomes 0.2 right at the goal, or 0.16 on Low and Medium devices.
         // That test relies on Low and Medium ordering below the other classes.
-        if (distanceFromTarget < 0.25f && angleFromTarget < 0.25f)
+        if (distanceFromTarget < Constants.CAMERA_LERP_THRESHOLD && angleFromTarget < Constants.CAMERA_LERP_THRESHOLD)
         {
-            dampening *= 2f;
+            dampening *= Constants.CAMERA_LERP_THRESHOLD_MUL;
         }
         else if (devicePerformanceClass <= DeviceInfo.ProcessorPerformanceClass.Medium)  // Low or Medium perf speeds up the interpolation
         {
-            dampening *= 1.6f;
+            dampening *= Constants.CAMERA_LERP_FAST_MUL;
         }
 
         // interpolate to match the target

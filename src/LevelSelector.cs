@@ -94,15 +94,15 @@ public class LevelSelector : MonoBehaviour
     {
         TimeSpan elapased = DateTime.Now - startPressTime;
         float holdTime = (float)elapased.TotalSeconds;
-        if (holdTime > 15f)
+        if (holdTime > Constants.LEVEL_SELECTOR_UNLOCK_TO_PAYWALL_SECONDS_THRESHOLD)
         {
             UnlockToPaywall();
         }   
-        else if (holdTime > 10)
+        else if (holdTime > Constants.LEVEL_SELECTOR_LOCK_HOLD_SECONDS_THRESHOLD)
         {
             LockAllLevels();
         }
-        else if (holdTime > 5f)
+        else if (holdTime > Constants.LEVEL_SELECTOR_UNLOCK_HOLD_SECONDS_THRESHOLD)
         {
             UnlockAllLevels();
         }   
@@ -150,10 +150,10 @@ public class LevelSelector : MonoBehaviour
         float duration = 0;   
         Color startColor = Color.white;
         Color endColor = targetColor;
-        while(duration < 0.1f)
+        while(duration < Constants.LEVEL_SELECTOR_FLASH_DURATION)
         {
             duration += Time.deltaTime;
-            float step = duration/0.1f;
+            float step = duration/Constants.LEVEL_SELECTOR_FLASH_DURATION;
             storyImage.color = Color.Lerp(startColor, endColor, step);
             yield return null;
         }
@@ -161,10 +161,10 @@ public class LevelSelector : MonoBehaviour
         duration = 0;   
         startColor = targetColor;
         endColor = Color.white;
-        while(duration < 0.1f)
+        while(duration < Constants.LEVEL_SELECTOR_FLASH_DURATION)
         {
             duration += Time.deltaTime;
-            float step = duration/0.1f;
+            float step = duration/Constants.LEVEL_SELECTOR_FLASH_DURATION;
             storyImage.color = Color.Lerp(startColor, endColor, step);
             yield return null;
         }

@@ -5,11 +5,11 @@ using ElterenPlatformerStuff;
 
 public class PathfindingNode : MonoBehaviour, ICheckConfig 
 {
-    public static WaitForSeconds PATHFINDING_NODE_WAIT = new WaitForSeconds(0.5f);
-    public static WaitForSeconds PATHFINDING_NODE_WAIT_SLOW = new WaitForSeconds(1f);
+    public static WaitForSeconds PATHFINDING_NODE_WAIT = new WaitForSeconds(Constants.PATHFINDING_NODE_UPDATE_INTERVAL);
+    public static WaitForSeconds PATHFINDING_NODE_WAIT_SLOW = new WaitForSeconds(Constants.PATHFINDING_NODE_UPDATE_INTERVAL_SLOW);
 
-    public static WaitForSeconds PATHFINDING_NODE_INTERIOR_WAIT = new WaitForSeconds(1f);
-    public static WaitForSeconds PATHFINDING_NODE_INTERIOR_WAIT_SLOW = new WaitForSeconds(2f);
+    public static WaitForSeconds PATHFINDING_NODE_INTERIOR_WAIT = new WaitForSeconds(Constants.PATHFINDING_NODE_INTERIOR_UPDATE_INTERVAL);
+    public static WaitForSeconds PATHFINDING_NODE_INTERIOR_WAIT_SLOW = new WaitForSeconds(Constants.PATHFINDING_NODE_INTERIOR_UPDATE_INTERVAL_SLOW);
 
     [ReadOnly] [SerializeField] FaceFader parentFaceFader;
     [ReadOnly] [SerializeField] Transform parentSurfaceTransform;
@@ -107,7 +107,7 @@ public class PathfindingNode : MonoBehaviour, ICheckConfig
         pathNeighbors = new List<PathfindingNode>();
 
         name = "Pathfinding " + transform.position;
-        gameObject.layer = 9 /* Pathfind Node */;
+        gameObject.layer = Constants.LAYER_ID_PATHFINDING /* Pathfind Node */;
 
         cubeRotationControl = DIGUtil.FindParentWithName(transform, "Cube").GetComponent<CubeRotationControl>();
 
@@ -270,7 +270,7 @@ public class PathfindingNode : MonoBehaviour, ICheckConfig
             if (pathNeighbors.Count <= 1)
             {
                 Gizmos.color = new Color(1f, 0f, 0f, 0.5f);
-                Gizmos.DrawSphere(transform.position, 2.7f);
+                Gizmos.DrawSphere(transform.position, Constants.PATHFINDING_FIND_NEIGHBOR_RADIUS);
             }
 
             for (int i = 0; i < pathNeighbors.Count; i++)
@@ -304,7 +304,7 @@ public class PathfindingNode : MonoBehaviour, ICheckConfig
             }
 
             float sqrDistance = DIGUtil.DistanceSquared(transform.position, pfNode.transform.position);
-            if (sqrDistance > 2.7f*2.7f)
+            if (sqrDistance > Constants.PATHFINDING_FIND_NEIGHBOR_RADIUS_SQ)
             {
                 pfNode.DeleteNeighbor(this);
                 DeleteNeighbor(pfNode);
@@ -326,7 +326,7 @@ public class PathfindingNode : MonoBehaviour, ICheckConfig
 
         pathNeighbors.Clear();
 
-        Collider[] sphereHits = Physics.OverlapSphere(transform.position,2.7f, 1 << 9 /* Pathfind Node */, QueryTriggerInteraction.Collide);
+        Collider[] sphereHits = Physics.OverlapSphere(transform.position,Constants.PATHFINDING_FIND_NEIGHBOR_RADIUS, Constants.LAYER_MASK_PATHFINDING /* Pathfind Node */, QueryTriggerInteraction.Collide);
         foreach(Collider coll in sphereHits)
         {
             if (transform != coll.transform)

@@ -106,7 +106,7 @@ public class PlayerManager : MonoBehaviour
         Transform activeSurfaceTransform = playerInputManagers[activeIndex].PlayerSurfaceTransform;
 
         float dotUp = Vector3.Dot(activeSurfaceTransform.up, worldUpTransform.up);
-        if (dotUp < 0.8f)
+        if (dotUp < Constants.WORLD_ROTATE_DOT_THRESHOLD)
         {
             worldFlip.StartRotatingWorld(activeSurfaceTransform.rotation);
         }
@@ -117,12 +117,12 @@ public class PlayerManager : MonoBehaviour
         RaycastHit hit;
         Transform activePlayerTransform = playerInputManagers[activeIndex].transform;
 
-        Vector3 hitPos = activePlayerTransform.position + 9.9f * activePlayerTransform.up;
-        if (Physics.Raycast(hitPos, -activePlayerTransform.up, out hit, 10f, 1 << 10 /* Flooring */))
+        Vector3 hitPos = activePlayerTransform.position + Constants.MOVEMENT_SURFACE_RAY_RISE_DISTANCE * activePlayerTransform.up;
+        if (Physics.Raycast(hitPos, -activePlayerTransform.up, out hit, Constants.MOVEMENT_SURFACE_RAY_DISTANCE, Constants.LAYER_MASK_MOVEMENT /* Flooring */))
         {
             Transform activeSurfaceTransform = hit.collider.transform;
             float dotUp = Vector3.Dot(activeSurfaceTransform.up, worldUpTransform.up);
-            if (dotUp < 0.8f)
+            if (dotUp < Constants.WORLD_ROTATE_DOT_THRESHOLD)
             {
                 worldFlip.SetWorldRotation(activeSurfaceTransform.rotation);
             }
@@ -132,7 +132,7 @@ public class PlayerManager : MonoBehaviour
     public void FocusPlayer(GameObject targetPlayerGO)
     {
         // fixes chained tutorial dialog button click through
-        if (playerSwappedTime + 2f < Time.realtimeSinceStartup)
+        if (playerSwappedTime + Constants.PLAYER_ICON_SELECTED_LOCKOUT_DURATION < Time.realtimeSinceStartup)
         {
             if (!lockController.IsLocked)
             {
