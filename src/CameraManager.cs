@@ -539,8 +539,6 @@ public class CameraManager : MonoBehaviour
         // Rotate works in local space by default, so this turns the marker about its own up.
         worldOrientationTransform.Rotate(Vector3.up, cameraStartingRotation);
 
-        Vector3 previousCameraPositioning = transform.position;
-
         // update the focus tracking transform
         focusTrackingTransform.position = trackingTransform.position + (cameraFollowHeight * normalizedUpVector) +
                                           (cameraFollowDistance * normalizedFollowVector);
