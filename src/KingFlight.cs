@@ -46,7 +46,7 @@ public class KingFlight : MonoBehaviour, ICheckConfig
         animator = GetComponentInChildren<Animator>();
 
         // Create and stop smoke emitter
-        smokeEmitter = Instantiate(smokeEffect, Vector3.zero, Random.rotation) as ParticleSystem;
+        smokeEmitter = Instantiate(smokeEffect, Vector3.zero, Random.rotation);
         smokeEmitter.transform.SetParent(transform);
         smokeEmitter.Stop();
 
