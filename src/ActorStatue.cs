@@ -20,7 +20,7 @@ public class ActorStatue : MonoBehaviour, IPathingActor, ICheckConfig
     void Awake()
     {
         movement = GetComponent<Movement>();
-        gameObject.layer = 11; // Interact Layer
+        gameObject.layer = Constants.LAYER_ID_ACTOR; // Interact Layer
     }
 
     void Start()

@@ -170,7 +170,7 @@ public class CubeRotationalIndicators : MonoBehaviour, ICheckConfig {
 			if(Time.frameCount > DELAY_BLOCK_CHECK_FRAMES &&
 			   Physics.Linecast(transform.position - transform.up,
 								transform.position + transform.up,
-								out hit, 32)) {
+								out hit, Constants.LAYER_MASK_UI)) {
 				blockCovered = true;
 			}
 

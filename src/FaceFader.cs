@@ -92,7 +92,7 @@ public class FaceFader : MonoBehaviour, ICheckConfig {
 			for (int i = 0; i < meshRenderers.Length; i++) {
 				if (meshRenderers[i].enabled) {
 					var go = meshRenderers[i].gameObject;
-					if (go.layer != 11 && go.layer !=13 && go.layer != 9 && go.layer != 10) {
+					if (go.layer != Constants.LAYER_ID_ACTOR && go.layer != Constants.LAYER_ID_OBJECT && go.layer != Constants.LAYER_ID_PATHFINDING && go.layer != Constants.LAYER_ID_MOVEMENT) {
 						primaryMeshRenderer = meshRenderers[i];
 						return;
 					}

@@ -305,7 +305,7 @@ public class InputManagerV2 : MonoBehaviour
 
         // Do your raycasts baby!
         Ray ray = mainCamera.ScreenPointToRay(currentPosition);
-        Physics.Raycast(ray, out raycastHit, float.PositiveInfinity, 17440, QueryTriggerInteraction.Ignore);
+        Physics.Raycast(ray, out raycastHit, float.PositiveInfinity, Constants.LAYER_MASK_UI_MOVEMENT_PUZZLE, QueryTriggerInteraction.Ignore);
     }
 
     private void SelectCube()
@@ -315,7 +315,7 @@ public class InputManagerV2 : MonoBehaviour
             return;
         }
 
-        if (raycastHit.collider.transform.gameObject.layer == 5 || raycastHit.collider.transform.gameObject.layer == 10)
+        if (raycastHit.collider.transform.gameObject.layer == Constants.LAYER_ID_UI || raycastHit.collider.transform.gameObject.layer == Constants.LAYER_ID_MOVEMENT)
         {
             selectedNormal = raycastHit.normal;
             selectedCubeRotationControl = raycastHit.transform.GetComponent<CubeRotationControl>();
@@ -337,8 +337,7 @@ public class InputManagerV2 : MonoBehaviour
     {
         if (raycastHit.transform != null)
         {
-            GameObject goofy = raycastHit.transform.gameObject;
-            if (goofy.layer == 14)
+            if (raycastHit.transform.gameObject.layer == Constants.LAYER_ID_SLIDE_PUZZLE)
             {
                 return raycastHit;
             }

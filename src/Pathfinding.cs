@@ -28,8 +28,7 @@ public class Pathfinding : MonoBehaviour
     public void SetStartingNode(float checkDistance = 0.5f)
     {
         // find the pathfinding node that overlaps the area around the player.
-        var layer = 512;
-        Collider[] colliders = Physics.OverlapSphere(transform.position, checkDistance, layer, QueryTriggerInteraction.Collide);
+        Collider[] colliders = Physics.OverlapSphere(transform.position, checkDistance, Constants.LAYER_MASK_PATHFINDING, QueryTriggerInteraction.Collide);
         if(colliders.Length > 0)
         {
             int targetIndex = 0;
