@@ -49,7 +49,7 @@ public class FaceFader : MonoBehaviour, ICheckConfig {
 				// the face of cube is facing upwards, which is the same
 				// direction as the current world up direction
 				float dot = Vector3.Dot(-parentTransform.forward, CameraManager.GetWorldUpTransform().up);
-				if (dot >= 0.99f) {
+				if (dot >= Constants.FACE_UP_DOT_THRESHOLD) {
 					// Snap the state to be facing up.
 					StartScaleUp();
 				} else {
@@ -167,7 +167,7 @@ public class FaceFader : MonoBehaviour, ICheckConfig {
 		// the face of cube is facing upwards, which is the same
 		// direction as the current world up direction
 		float dot = Vector3.Dot(-parentTransform.forward, CameraManager.GetWorldUpTransform().up);
-		if (alwaysUp || dot >= 0.99f) {
+		if (alwaysUp || dot >= Constants.FACE_UP_DOT_THRESHOLD) {
 			if (!isUp) {
 				StartScaleUp();
 			}
@@ -175,7 +175,7 @@ public class FaceFader : MonoBehaviour, ICheckConfig {
 			if (!isUp) {
 				StartScaleUp();
 			}
-		} else if (dot <= 0.99f && isUp) {
+		} else if (dot <= Constants.FACE_UP_DOT_THRESHOLD && isUp) {
 			StartScaleDown();
 		}
 	}
@@ -186,7 +186,7 @@ public class FaceFader : MonoBehaviour, ICheckConfig {
 	private bool ExpandTowardsAttractor() {
 		if (attractor != null) {
 			float sqrDistance = DIGUtil.DistanceSquared(transform.position, attractor.position);
-			if (sqrDistance <= 230f) {
+			if (sqrDistance <= Constants.CUBE_MESH_FADER_ATTRACTOR_DISTANCE_SQ) {
 				return true;
 			}
 		}
@@ -229,7 +229,7 @@ public class FaceFader : MonoBehaviour, ICheckConfig {
 		}
 		while (step < 1) {
 			timer += Time.deltaTime;
-			step = timer / 0.25f;
+			step = timer / Constants.CUBE_MESH_FADER_DOWN_DURATION;
 			transform.localScale = Vector3.Lerp(startingScale, Constants.CUBE_MESH_FADER_SCALE_MIN, step);
 			yield return null;
 		}
@@ -293,14 +293,14 @@ public class FaceFader : MonoBehaviour, ICheckConfig {
 		// Randomize start positions for a more interesting effect
 		Vector3 lerpVector = Constants.CUBE_MESH_FADER_SCALE_MIN_CHILD;
 		targetTransform.localScale = lerpVector;
-		var startDelay = UnityEngine.Random.Range(0.1f, 0.5f);
+		var startDelay = UnityEngine.Random.Range(Constants.CUBE_MESH_FADER_CHILD_DELAY_MIN, Constants.CUBE_MESH_FADER_CHILD_DELAY_MAX);
 		yield return new WaitForSeconds(startDelay);
 		
 		var timer = 0f;
 		var step = 0f;
 		while (step < 1) {
 			timer += Time.deltaTime;
-			step = timer / 0.65f;
+			step = timer / Constants.CUBE_MESH_FADER_UP_DURATION;
 			lerpVector.y = Constants.CUBE_MESH_FADER_SCALE_MAX.y * Curves.Instance.faceFaderCurve.Evaluate(step);
 			targetTransform.localScale = lerpVector;
 			yield return null;
@@ -321,7 +321,7 @@ public class FaceFader : MonoBehaviour, ICheckConfig {
 		Vector3 lerpVector = transform.localScale;
 		while (step < 1) {
 			timer += Time.deltaTime;
-			step = timer / 0.65f;
+			step = timer / Constants.CUBE_MESH_FADER_UP_DURATION;
 			lerpVector.z = Constants.CUBE_MESH_FADER_SCALE_MAX.z * Curves.Instance.faceFaderCurve.Evaluate(step);
 			transform.localScale = lerpVector;
 			yield return null;
