@@ -236,7 +236,7 @@ public class InputManagerV2 : MonoBehaviour
                     if (isHeld)
                     {
                         rotationAxis = selectedNormal;
-                        swipeProgressPosition = startTouchPosition + Vector2.left * inputDuration * 600f;             // Sweep the direction left over time
+                        swipeProgressPosition = startTouchPosition + Vector2.left * inputDuration * Constants.INPUT_CUBE_SPIN_RATE;             // Sweep the direction left over time
                     }
                     else if (IsSwipe)
                     {
@@ -267,7 +267,7 @@ public class InputManagerV2 : MonoBehaviour
     private void SetSwipeState(Vector2 currentPosition)
     {
         // Stubbornly stay in our current state even if we're just slightly swiping for hold detection 
-        if (!IsSwipe && Vector2.Distance(currentPosition, startTouchPosition) > 30f)
+        if (!IsSwipe && Vector2.Distance(currentPosition, startTouchPosition) > Constants.INPUT_SWIPE_DISTANCE_MIN)
         {
             IsSwipe = true;
             isHeld = false;
@@ -280,7 +280,7 @@ public class InputManagerV2 : MonoBehaviour
         {
             heldDuration += Time.deltaTime;
 
-            if (!isHeld && heldDuration > 0.3f)
+            if (!isHeld && heldDuration > Constants.INPUT_HOLD_DURATION)
             {
                 inputDuration = 0f;
                 isHeld = true;
@@ -391,8 +391,8 @@ public class InputManagerV2 : MonoBehaviour
 
         // Calc swipe distance
         // Max length of swipe amount
-        float swipeDistance = Mathf.Clamp(Vector2.Distance(swipeProgress, startTouchPosition), 0f, 500f);
-        float percentChange = Mathf.Clamp(swipeDistance / 500f, 0f, 1f);
+        float swipeDistance = Mathf.Clamp(Vector2.Distance(swipeProgress, startTouchPosition), 0f, Constants.INPUT_CUBE_ROTATION_DISTANCE);
+        float percentChange = Mathf.Clamp(swipeDistance / Constants.INPUT_CUBE_ROTATION_DISTANCE, 0f, 1f);
 
         // Turn off cube rotation controls - if the cube is already finishing its rotation
         if (selectedCubeRotationControl.IsFinishing)
