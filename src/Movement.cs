@@ -24,8 +24,8 @@ public class Movement : MonoBehaviour
 
     private HashSet<MoveState> requestedMoveStates;
 
-    private float moveRate = 0.125f;
-    private float turnRate = 0.25f;
+    private float moveRate = Constants.MOVEMENT_TO_NEW_NODE_DURATION;
+    private float turnRate = Constants.MOVEMENT_TURN_RATE;
     private float timeSinceLastNode = 0;
 
     private Pathfinding pathfinding;
@@ -285,13 +285,13 @@ public class Movement : MonoBehaviour
 
     IEnumerator FindStartingPathfindingNode()
     {
-        yield return new WaitForSeconds(0.8f);
+        yield return new WaitForSeconds(Constants.CUBE_STARTING_PF_DELAY);
         if (!isActive)
         {
             yield break;
         }
         //initialize next node to closest pathfinding node
-        pathfinding.SetStartingNode(1f);
+        pathfinding.SetStartingNode(Constants.PATHFINDING_PLAYER_FIND_START_DISTANCE);
 
         if (pathfinding.StartNode)
         {
@@ -378,7 +378,7 @@ public class Movement : MonoBehaviour
         if (previousNode != null && cameraManager.ActiveTransform == transform) //rotate world
         {
             var previousToNextAngle = Vector3.Dot(previousNode.transform.up, currentNode.transform.up);
-            if (previousToNextAngle < 0.8f)
+            if (previousToNextAngle < Constants.WORLD_ROTATE_DOT_THRESHOLD)
             {
                 worldFlip.StartRotatingWorld(currentNode.transform.rotation);
             }
@@ -479,7 +479,7 @@ public class Movement : MonoBehaviour
             {
                 var movedToNextNode = CheckAndMoveToNextNode(nextNode); //might not have moved because of blockage
                 var distance = DIGUtil.DistanceSquared(transform.position, currentNode.transform.position);
-                if (distance > 25.0f)
+                if (distance > Constants.PATHFINDING_PLAYER_MAX_MOVE_DISTANCE_SQ)
                 {
                     ClearPath();
                     CheckAndMoveToNextNode(previousNode);

@@ -25,7 +25,7 @@ public class Pathfinding : MonoBehaviour
         Gizmos.DrawSphere(transform.position, 0.5f);
     }
 
-    public void SetStartingNode(float checkDistance = 0.5f)
+    public void SetStartingNode(float checkDistance = Constants.PATHFINDING_PLAYER_FIND_CURRENT_NODE_DISTANCE)
     {
         // find the pathfinding node that overlaps the area around the player.
         Collider[] colliders = Physics.OverlapSphere(transform.position, checkDistance, Constants.LAYER_MASK_PATHFINDING, QueryTriggerInteraction.Collide);
@@ -97,7 +97,7 @@ public class Pathfinding : MonoBehaviour
         currentNode.SetStartCosts();
         // begin while loop to find path
         // repeat loop while currentNode != endNode
-        int breakoutAttempts = 500;
+        int breakoutAttempts = Constants.PATHFINDING_MAX_CHECKS;
         int attempts = 0;
         while (currentNode != null && openList.Count > 0 && !pathFound && attempts < breakoutAttempts)
         {
