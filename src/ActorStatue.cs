@@ -95,7 +95,7 @@ public class ActorStatue : MonoBehaviour, IPathingActor, ICheckConfig
             float dotProduct = Vector3.Dot(transform.right,
                 (currentNode.transform.position - previousNode.transform.position));
 
-            if (Mathf.Abs(dotProduct) > 1)
+            if (Mathf.Abs(dotProduct) > Constants.NPC_STRAIGHT_TOLERANCE)
             {
                 return (false);
             }
