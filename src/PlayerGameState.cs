@@ -257,7 +257,7 @@ public static class PlayerGameState
     public static void UnlockLevel(string levelName)
     {
         var levelKey = "PreferenceUnlockedLevel" + levelName;
-        PlayerPrefs.SetInt(levelKey, 1);
+        PlayerPrefs.SetInt(levelKey, Constants.PREF_VALUE_LEVEL_UNLOCKED);
         PlayerPrefs.Save();
     }
 
@@ -268,7 +268,7 @@ public static class PlayerGameState
     public static void LockLevel(string levelName)
     {
         var levelKey = "PreferenceUnlockedLevel" + levelName;
-        PlayerPrefs.SetInt(levelKey, 0);
+        PlayerPrefs.SetInt(levelKey, Constants.PREF_VALUE_LEVEL_LOCKED);
         PlayerPrefs.Save();
     }
 
@@ -281,6 +281,6 @@ public static class PlayerGameState
     public static bool IsLevelUnlocked(string levelName)
     {
         var levelKey = "PreferenceUnlockedLevel" + levelName;
-        return PlayerPrefs.GetInt(levelKey, 0) == 1;
+        return PlayerPrefs.GetInt(levelKey, Constants.PREF_VALUE_LEVEL_LOCKED) == Constants.PREF_VALUE_LEVEL_UNLOCKED;
     }
 }
