@@ -54,13 +54,12 @@ public class InputManagerV2 : MonoBehaviour
     {
         mainCamera = DIGUtil.GetMainCamera();
 
-        GameObject pGO = GameObject.Find("TouchParticles");
-        touchParticles = pGO.GetComponent<ParticleSystem>();
+        GameObject touchParticlesObject = GameObject.Find("TouchParticles");
+        touchParticles = touchParticlesObject.GetComponent<ParticleSystem>();
         touchParticles.transform.localScale = Vector3.one; // AutoScale doesn't work
         touchParticlesEmission = touchParticles.emission;
         touchParticlesEmission.enabled = false;
-        ParticleSystemRenderer pThisRend = pGO.GetComponent<ParticleSystemRenderer>();
-        particleMaterial = pThisRend.material;
+        particleMaterial = touchParticlesObject.GetComponent<ParticleSystemRenderer>().material;
 
         playerMovement = gameObject.GetComponent<Movement>();
         lockController = ElterenUtil.GetLockController();
@@ -351,13 +350,13 @@ public class InputManagerV2 : MonoBehaviour
         Plane touchPlane = new Plane(selectedNormal, selectedCubeRotationControl.transform.position);
 
         // Compute 3D world space for mouse Down and current position
-        Ray ray1 = mainCamera.ScreenPointToRay(startTouchPosition);
-        Ray ray2 = mainCamera.ScreenPointToRay(currentPosition);
+        Ray startRay = mainCamera.ScreenPointToRay(startTouchPosition);
+        Ray currentRay = mainCamera.ScreenPointToRay(currentPosition);
 
         // Calculate World Space Version of Where the user touched and the current position
         float enter = 0.0f;
-        Vector3 touchOrigin = touchPlane.Raycast(ray1, out enter) ? ray1.GetPoint(enter) : Vector3.zero;
-        Vector3 touchCurrent = touchPlane.Raycast(ray2, out enter) ? ray2.GetPoint(enter) : Vector3.zero;
+        Vector3 touchOrigin = touchPlane.Raycast(startRay, out enter) ? startRay.GetPoint(enter) : Vector3.zero;
+        Vector3 touchCurrent = touchPlane.Raycast(currentRay, out enter) ? currentRay.GetPoint(enter) : Vector3.zero;
 
         // Normalized direction of the touch movement
         Vector3 touchDifferential = (touchCurrent - touchOrigin).normalized;
@@ -425,26 +424,26 @@ public class InputManagerV2 : MonoBehaviour
         }
 
         // Slide puzzle cubes take the tap first
-        RaycastHit sliceCubeHit = SelectSlidePuzzleCube();
-        if (sliceCubeHit.transform != null)
+        RaycastHit slideCubeHit = SelectSlidePuzzleCube();
+        if (slideCubeHit.transform != null)
         {
-            SlidePuzzleCube pzc = sliceCubeHit.transform.gameObject.GetComponent<SlidePuzzleCube>();
-            if (pzc != null && pzc.slidePuzzle != null && pzc.slidePuzzle.gameObject.activeSelf)
+            SlidePuzzleCube slidePuzzleCube = slideCubeHit.transform.gameObject.GetComponent<SlidePuzzleCube>();
+            if (slidePuzzleCube != null && slidePuzzleCube.slidePuzzle != null && slidePuzzleCube.slidePuzzle.gameObject.activeSelf)
             {
-                pzc.slidePuzzle.MoveCube(pzc.transform.parent.gameObject);
+                slidePuzzleCube.slidePuzzle.MoveCube(slidePuzzleCube.transform.parent.gameObject);
                 return; // Do not pass go
             }
         }
 
         // Find a PathfindingInputController for selection
-        PathfindingInputController pfIC = raycastHit.collider.transform.parent.parent.GetComponentInChildren<PathfindingInputController>();
-        if (pfIC == null)
+        PathfindingInputController inputController = raycastHit.collider.transform.parent.parent.GetComponentInChildren<PathfindingInputController>();
+        if (inputController == null)
         {
             return;
         }
 
         // Play Touch Particle
-        PathfindingNode focusedNode = pfIC.GetNodeSelection();
+        PathfindingNode focusedNode = inputController.GetNodeSelection();
         playerMovement.ActivateEndNode(focusedNode);
         if (playerMovement.NewPathFound())
         {
@@ -456,8 +455,7 @@ public class InputManagerV2 : MonoBehaviour
         }
 
         // Aligned Touch Particle
-        Vector3 normalPos = focusedNode.transform.position;
-        touchParticles.transform.position = normalPos;
+        touchParticles.transform.position = focusedNode.transform.position;
         touchParticles.transform.rotation = focusedNode.transform.rotation * Quaternion.AngleAxis(90f, Vector3.right);
         touchParticlesEmission.enabled = true;
         touchParticles.Play();
