@@ -49,10 +49,10 @@ public class StoryViewer : MonoBehaviour
 			string sceneName = Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(i));
 			if(!Constants.CONFIG_EXCLUSION_LIST.Contains(sceneName))
             {
-                LevelConfigData lcd = Array.Find(configs, x => x.name == sceneName);
-                if (lcd != null)
+                LevelConfigData levelConfig = Array.Find(configs, x => x.name == sceneName);
+                if (levelConfig != null)
                 {
-                    levelConfigs.Add(lcd);
+                    levelConfigs.Add(levelConfig);
                     levelUnlockStatusList.Add(PlayerGameState.IsLevelUnlocked(sceneName));
                 }
             }

@@ -7,9 +7,9 @@ public class WaterfallParticles : MonoBehaviour {
 
     #region Initialization
     private void Awake() {
-        Transform test = transform.Find("Cube");
-        if (test != null) {
-            test.gameObject.SetActive(false);
+        Transform cube = transform.Find("Cube");
+        if (cube != null) {
+            cube.gameObject.SetActive(false);
         }
     }
     #endregion
