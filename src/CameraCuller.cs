@@ -115,11 +115,11 @@ public class CameraCuller : MonoBehaviour
         if (targetCubeIndex >= 0)
         {
             cameraCullingInfoList[targetCubeIndex].CubeChunk.SetActive(true);
-            cameraCullingInfoList[targetCubeIndex].CubeFrame = Time.frameCount + 60;
+            cameraCullingInfoList[targetCubeIndex].CubeFrame = Time.frameCount + Constants.CAMERA_CULLER_ACTIVATION_PROTECTION_FRAMES;
         }
         else
         {
-            cameraCullingInfoList.Add(new CameraCullingInfo(targetCubeGameObject, Time.frameCount + 60));
+            cameraCullingInfoList.Add(new CameraCullingInfo(targetCubeGameObject, Time.frameCount + Constants.CAMERA_CULLER_ACTIVATION_PROTECTION_FRAMES));
             targetCubeGameObject.SetActive(true);
         }
     }
@@ -132,7 +132,7 @@ public class CameraCuller : MonoBehaviour
     private IEnumerator UpdateCubeVisibility()
     {
         // Use a small coroutine delay for the scene to load
-        yield return new WaitForSeconds(2f);
+        yield return new WaitForSeconds(Constants.CAMERA_CULLER_START_PAUSE);
 
         // Using an arbitrary tag to search for scene Cube Controls
         var cubeControls = GameObject.FindGameObjectsWithTag("Cube");
@@ -171,11 +171,11 @@ public class CameraCuller : MonoBehaviour
                 if (focusCamera.enabled)
                 {
                     // Activate-only, so the focus view can reveal chunks but never hides them.
-                    yield return CheckAndUpdateCubeVisibility(focusCamera, 200, true);
+                    yield return CheckAndUpdateCubeVisibility(focusCamera, Constants.CAMERA_CULLER_CUBES_PER_BATCH_FOCUS, true);
                 }
 
                 // The only pass that can hide chunks.
-                yield return CheckAndUpdateCubeVisibility(mainCamera, 100);
+                yield return CheckAndUpdateCubeVisibility(mainCamera, Constants.CAMERA_CULLER_CUBES_PER_BATCH);
             }
         }
     }
@@ -199,7 +199,7 @@ public class CameraCuller : MonoBehaviour
         {
             var distSq = DIGUtil.DistanceSquared(originCamera.transform.position, cubePos);
             // Compared with 300 * 300 = 90000, which avoids taking a square root for each chunk.
-            if (distSq < (300 * 300))
+            if (distSq < Constants.CAMERA_CULLER_DISTANCE_SQ)
             {
                 return true;
             }
@@ -221,7 +221,7 @@ public class CameraCuller : MonoBehaviour
         for (int i = 0; i < cameraCullingInfoList.Count; i++)
         {
             // We will give a 1 second(60 frames) grace period for cubes that were just activated
-            if (cameraCullingInfoList[i].CubeFrame + 60 < Time.frameCount)
+            if (cameraCullingInfoList[i].CubeFrame + Constants.CAMERA_CULLER_DEACTIVATION_PROTECTION_FRAMES < Time.frameCount)
             {
                 var targetCube = cameraCullingInfoList[i].CubeChunk;
                 if (targetCube != null)

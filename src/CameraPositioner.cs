@@ -30,16 +30,16 @@ public class CameraPositioner : MonoBehaviour, ICheckConfig
 
     //camera will override these global camera settings when
     //the focus is engaged
-    [Range(20, 100)]
-    public int cameraFOV = 60;
+    [Range(Constants.CAMERA_FOV_MIN, Constants.CAMERA_FOV_MAX)]
+    public int cameraFOV = Constants.CAMERA_FOV;
     [Header("Camera Settings")]
     private Camera cameraPreview;
 
-    [Range(1.0f, 80.0f)]
-    public float cameraHeight = 20f;
+    [Range(Constants.CAMERA_HEIGHT_MIN, Constants.CAMERA_HEIGHT_MAX)]
+    public float cameraHeight = Constants.CAMERA_HEIGHT;
 
-    [Range(1.0f, 80.0f)]
-    public float cameraDistance = 20f;
+    [Range(Constants.CAMERA_DISTANCE_MIN, Constants.CAMERA_DISTANCE_MAX)]
+    public float cameraDistance = Constants.CAMERA_DISTANCE;
 
     private int meshCollisionCount;
     private int cameraFOVModifier;
@@ -92,9 +92,9 @@ public class CameraPositioner : MonoBehaviour, ICheckConfig
             Debug.LogWarning("CameraPositioner:" + DIGUtil.GetHierarchyPath(transform) + "Please set FocusTransform", this);
         }
 
-        if (cameraFOV != 60)
+        if (cameraFOV != Constants.CAMERA_FOV)
         {
-            Debug.LogWarning("CameraPositioner:" + DIGUtil.GetHierarchyPath(transform) + "Please set FoV to " + 60 + " and reframe positioner.", this);
+            Debug.LogWarning("CameraPositioner:" + DIGUtil.GetHierarchyPath(transform) + "Please set FoV to " + Constants.CAMERA_FOV + " and reframe positioner.", this);
         }
     }
 
@@ -130,7 +130,7 @@ public class CameraPositioner : MonoBehaviour, ICheckConfig
                     // 8.1° ≈ 0.99), so zones on other faces stay idle until the world flips to
                     // them.
                     float dot = Vector3.Dot(transform.up, worldUpTransform.up);
-                    if (dot >= 0.99f)
+                    if (dot >= Constants.FACE_UP_DOT_THRESHOLD)
                     {
                         cameraManager.SetCameraOwner(GetPositionerInstanceID(collider.transform), focusTransform, cameraFOV + cameraFOVModifier, cameraHeight, cameraDistance);
                         if (followPlayer)

@@ -9,8 +9,8 @@ public class FocusCamera : MonoBehaviour, ICheckConfig {
 	private CameraManager cameraManager;
 
 	private Camera focusCamera;
-	private int cameraWidth = 900;
-	private int cameraHeight = 675;
+	private int cameraWidth = Constants.CAMERA_FOCUS_WINDOW_WIDTH;
+	private int cameraHeight = Constants.CAMERA_FOCUS_WINDOW_HEIGHT;
 
 	private Transform mainCameraTransform;
 	private Vector3 startLocalPosition;
@@ -28,15 +28,15 @@ public class FocusCamera : MonoBehaviour, ICheckConfig {
 
 	private BoxCollider focusCollider;
 
-	[Range(0.1f, 2f)]
+	[Range(Constants.CAMERA_FOCUS_OPEN_WINDOW_MIN_DURATION, Constants.CAMERA_FOCUS_OPEN_WINDOW_MAX_DURATION)]
 	public float windowOpenCloseDuration = 0.75f;
-	[Range(0.1f, 2f)]
+	[Range(Constants.CAMERA_FOCUS_DOLLY_MIN_DURATION, Constants.CAMERA_FOCUS_DOLLY_MAX_DURATION)]
 	public float dollyDuration = 1f;
-	[Range(1f, 5f)]
+	[Range(Constants.CAMERA_FOCUS_DOLLY_MIN_DISTANCE, Constants.CAMERA_FOCUS_DOLLY_MAX_DISTANCE)]
 	public float dollyDistanceMultiplier = 2f;
 
-	private float focusCameraFollowHeight = 20;
-	private float focusCameraFollowDistance = 20;
+	private float focusCameraFollowHeight = Constants.CAMERA_HEIGHT;
+	private float focusCameraFollowDistance = Constants.CAMERA_DISTANCE;
 	private Vector3 focusCameraUp = Vector3.zero;
 	private Vector3 focusCameraBack = Vector3.zero;
 
@@ -79,8 +79,8 @@ public class FocusCamera : MonoBehaviour, ICheckConfig {
 			cameraWidth = 1200;
 			cameraHeight = 500;
 		} else {
-			cameraWidth = 900;
-			cameraHeight = 675;
+			cameraWidth = Constants.CAMERA_FOCUS_WINDOW_WIDTH;
+			cameraHeight = Constants.CAMERA_FOCUS_WINDOW_HEIGHT;
 		}
 	}
 
@@ -163,7 +163,7 @@ public class FocusCamera : MonoBehaviour, ICheckConfig {
 	// currentHeight and Distance are from focus transform, currentUp and currentBack are vectors of orientation of camera
 	void SetFocusCameraView(float currentHeight, float currentDistance) { 
 		transform.position = focusTransform.position + currentHeight * focusCameraUp + currentDistance * focusCameraBack;
-		transform.LookAt(focusTransform.position + 1.5f*focusCameraUp, focusCameraUp);
+		transform.LookAt(focusTransform.position + Constants.CAMERA_LOOK_AT_OFFSET_AMOUNT*focusCameraUp, focusCameraUp);
 	}
 
 	IEnumerator FocusOnTarget(Transform newFocusTarget) {
@@ -176,7 +176,7 @@ public class FocusCamera : MonoBehaviour, ICheckConfig {
 		transform.position = focusTransform.position;
 
 		// Wait 10 frames for OnTriggerEnter to be called and Dolly Positioning to be Set. Otherwise default dolly 
-		int frameCounter = 10;
+		int frameCounter = Constants.CAMERA_FOCUS_WAIT_FOR_POSITIONER_FRAMES;
 		while (frameCounter > 0 && !focusCameraSetupComplete) {
 			frameCounter--;
 			yield return null;
