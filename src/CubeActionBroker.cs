@@ -26,8 +26,8 @@ public class CubeActionBroker : MonoBehaviour,ISwitchActionable, ICheckConfig {
 	[Header ("Cube Movement Sequence")]
 	public float moveCubeDelay;
 	public Vector3[] moveSequence;
-	[Range(0.5f,5.0f)]
-	public float moveDuration = 1.25f;
+	[Range(Constants.CUBE_MOVE_DURATION_MIN,Constants.CUBE_MOVE_DURATION_MAX)]
+	public float moveDuration = Constants.CUBE_MOVE_DURATION_DEFAULT;
 
 	[Header ("CAB Chaining")]
 	[Tooltip ("Use if you want to chain CAB activations on this object")]
@@ -90,8 +90,8 @@ public class CubeActionBroker : MonoBehaviour,ISwitchActionable, ICheckConfig {
 
 
 
-		if (moveDuration < 0.50f) {
-			Debug.LogError ("CubeActionBroker:" + DIGUtil.GetHierarchyPath (transform) + "MoveDuration less than minimum: "+0.50f, this);
+		if (moveDuration < Constants.CUBE_MOVE_DURATION_MIN) {
+			Debug.LogError ("CubeActionBroker:" + DIGUtil.GetHierarchyPath (transform) + "MoveDuration less than minimum: "+Constants.CUBE_MOVE_DURATION_MIN, this);
 		}
 
 		for (int i = 0; i < targetCubeGameObjects.Length; i++) {
@@ -270,7 +270,7 @@ public class CubeActionBroker : MonoBehaviour,ISwitchActionable, ICheckConfig {
 	{		
 		if (focusTarget != null && focusEnabled && focusCamera != null) {
 			Focus ();
-			float timer = 5.0f;
+			float timer = Constants.CAMERA_FOCUS_MAX_WAIT_FOR_READY_DURATION;
 			while (!focusCamera.IsFocusReady && timer > 0) {
 				timer -= Time.deltaTime;
 				yield return null;

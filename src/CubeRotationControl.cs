@@ -46,7 +46,7 @@ public class CubeRotationControl : MonoBehaviour, ICheckConfig {
 
 	public bool IsPathfindingActive{
 		get {
-			return !IsRotating || Quaternion.Angle (transform.rotation, startRotation) < 5f;
+			return !IsRotating || Quaternion.Angle (transform.rotation, startRotation) < Constants.CUBE_ROTATE_MAX_PF_ANGLE;
 		}
 	}
 
@@ -262,9 +262,9 @@ public class CubeRotationControl : MonoBehaviour, ICheckConfig {
 		isShaking = true;
 		Vector3 originalPosition = transform.localPosition;
 		float shakeDuration = 0.0f;
-		while(shakeDuration < 0.5f) {
+		while(shakeDuration < Constants.CUBE_LOCKED_SHAKE_DURATION) {
 			shakeDuration += Time.deltaTime;
-			float shakeAmount = (1.0f - (shakeDuration / 0.5f )) * Random.Range(-0.25f, 0.25f);
+			float shakeAmount = (1.0f - (shakeDuration / Constants.CUBE_LOCKED_SHAKE_DURATION )) * Random.Range(-Constants.CUBE_LOCKED_SHAKE_AMOUNT, Constants.CUBE_LOCKED_SHAKE_AMOUNT);
 			transform.localPosition = originalPosition + ( new Vector3(1,0,1) * shakeAmount );
 			yield return null;
 		}
@@ -388,7 +388,7 @@ public class CubeRotationControl : MonoBehaviour, ICheckConfig {
 		transform.rotation = Quaternion.Slerp (startRotation, endRotation, currentStep);
 		transform.localScale = Curves.Instance.cubeRotationCurve.Evaluate (step) * Vector3.one;
 
-		if (Quaternion.Angle(transform.rotation, startRotation) > 20f) {
+		if (Quaternion.Angle(transform.rotation, startRotation) > Constants.INPUT_CUBE_ROTATE_BACK_ANGLE) {
 			CompleteRotateCubeLive ();
 		} else {
 			SendCubeChangedEvent ();
@@ -418,22 +418,22 @@ public class CubeRotationControl : MonoBehaviour, ICheckConfig {
 
 		bool completedRotation = false;
 
-		duration = currentStep * 0.45f;
+		duration = currentStep * Constants.CUBE_ROTATION_DURATION;
 		Quaternion currentRotation = useLocal ? transform.localRotation : transform.rotation;
 
-		if (Quaternion.Angle (currentRotation, startRotation) < 20f) {
+		if (Quaternion.Angle (currentRotation, startRotation) < Constants.INPUT_CUBE_ROTATE_BACK_ANGLE) {
 			Quaternion temp = startRotation;
 			startRotation = endRotation;
 			endRotation = temp;
-			duration = 0.45f - currentStep * 0.45f;
+			duration = Constants.CUBE_ROTATION_DURATION - currentStep * Constants.CUBE_ROTATION_DURATION;
 		} else {
 			CompletedCubeRotations += 1;
 			completedRotation = true;
 		}
 
-		while (duration <= 0.45f) {
+		while (duration <= Constants.CUBE_ROTATION_DURATION) {
 
-			currentStep = duration / 0.45f;
+			currentStep = duration / Constants.CUBE_ROTATION_DURATION;
 			if (useLocal) {
 				transform.localRotation = Quaternion.Slerp (startRotation, endRotation, currentStep);
 			} else {

@@ -55,8 +55,8 @@ public class Portal : MonoBehaviour, IColoredObject, ICheckConfig
             return;
         }
 
-        Vector3 offset = transform.position + (2 * transform.forward);
-        if (Physics.Raycast(offset, transform.forward, out var hit, 3.0f, 1 << 9, QueryTriggerInteraction.Collide))
+        Vector3 offset = transform.position + (Constants.PORTAL_RAYCAST_SINK_DEPTH * transform.forward);
+        if (Physics.Raycast(offset, transform.forward, out var hit, Constants.PORTAL_RAYCAST_RAY_LENGTH, Constants.LAYER_MASK_PATHFINDING, QueryTriggerInteraction.Collide))
         {
             pathfindingNode = hit.collider.transform.gameObject.GetComponent<PathfindingNode>();
         }
@@ -65,7 +65,7 @@ public class Portal : MonoBehaviour, IColoredObject, ICheckConfig
     private bool IsFaceBlocked()
     {
         Vector3 offset = transform.position + (2 * transform.up);
-        if (Physics.Raycast(offset, transform.up, out var hit, 8.0f, 1 << 5))
+        if (Physics.Raycast(offset, transform.up, out var hit, 8.0f, Constants.LAYER_MASK_UI))
         {
             return true;
         }
