@@ -33,7 +33,7 @@ public class GameStateManager : MonoBehaviour
 	{
 		// Set target frame rate to 60 or 30 fps depending on device's processor performance
 		var perfClass = DeviceInfo.GetProcessorPerformanceClass ();
-		Application.targetFrameRate = ((int)perfClass <= 1 ? 30 : 60);// Even level 1 can't run 60fps on some phones. Cap the fps to prevent them from overheating
+		Application.targetFrameRate = ((int)perfClass <= 1 ? Constants.APP_TARGET_FRAME_RATE_SLOW : Constants.APP_TARGET_FRAME_RATE);// Even level 1 can't run 60fps on some phones. Cap the fps to prevent them from overheating
 		Resources.UnloadUnusedAssets();
 
         bgCanvasGroup = GameObject.Find ("UI Background").GetComponent<CanvasGroup> ();
@@ -223,7 +223,7 @@ public class GameStateManager : MonoBehaviour
 	public void RestartLevel ()
 	{
 		// Send GBLxAPI RESET statement before the level is unloaded and reloaded
-		GBLXAPIInterface.SendResetStatement(0, currentLevelData.name);
+		GBLXAPIInterface.SendResetStatement(Constants.GBLXAPI_SLOT_APP, currentLevelData.name);
 
 		StartCoroutine (RestartLevelCR ());
 	}
@@ -235,7 +235,7 @@ public class GameStateManager : MonoBehaviour
 		storyCanvasGroup.alpha = 1.0f;
 		loadingText.SetActive(true);
 
-		yield return UITweens.FadeCanvasIn (bgCanvasGroup, 0.5f);
+		yield return UITweens.FadeCanvasIn (bgCanvasGroup, Constants.STORY_UI_FADE_DURATION);
 
 		SceneLoader.Instance.LoadLevel(currentLevelData);
 	}
@@ -243,7 +243,7 @@ public class GameStateManager : MonoBehaviour
 	public void LoadMainMenu ()
 	{
 		// Send GBLxAPI ABANDONED statement before leaving the level
-		GBLXAPIInterface.SendLevelAbandonedStatement(0, currentLevelData.name);
+		GBLXAPIInterface.SendLevelAbandonedStatement(Constants.GBLXAPI_SLOT_APP, currentLevelData.name);
 
 		StartCoroutine (LoadMainMenuCR ());
 	}
@@ -255,7 +255,7 @@ public class GameStateManager : MonoBehaviour
 		storyCanvasGroup.alpha = 0.0f;
 		loadingText.SetActive(true);
 
-		yield return UITweens.FadeCanvasIn (bgCanvasGroup, 0.5f);
+		yield return UITweens.FadeCanvasIn (bgCanvasGroup, Constants.STORY_UI_FADE_DURATION);
 
 		SceneLoader.Instance.LoadScene ("MainMenu");
 	}
@@ -277,7 +277,7 @@ public class GameStateManager : MonoBehaviour
 
 	void StartLevel ()
 	{
-		GBLXAPIInterface.SendLevelStartedStatement(0, currentLevelData.name);
+		GBLXAPIInterface.SendLevelStartedStatement(Constants.GBLXAPI_SLOT_APP, currentLevelData.name);
 
 		if (currentLevelData.name != "MainMenu")
 		{
@@ -338,11 +338,11 @@ public class GameStateManager : MonoBehaviour
     IEnumerator ShowStoryOpeningPanel ()
 	{
 		// Pause so story image is clearly upfront
-		yield return new WaitForSeconds (5.0f);
+		yield return new WaitForSeconds (Constants.STORY_UI_SHOW_DURATION);
 
 		StartLevel ();
 
-		yield return UITweens.FadeCanvasOut (bgCanvasGroup, 0.5f);
+		yield return UITweens.FadeCanvasOut (bgCanvasGroup, Constants.STORY_UI_FADE_DURATION);
 
 		// Change our canvas groups so the loading text and story image disappear completely
 		// "Next Level" should fade in at this point
@@ -352,7 +352,7 @@ public class GameStateManager : MonoBehaviour
 
 	IEnumerator ShowStoryClosingPanel ()
 	{
-		GBLXAPIInterface.SendLevelCompletedStatement(0, currentLevelData.name);
+		GBLXAPIInterface.SendLevelCompletedStatement(Constants.GBLXAPI_SLOT_APP, currentLevelData.name);
 
 		numberImage.enabled = false;
 
@@ -384,7 +384,7 @@ public class GameStateManager : MonoBehaviour
 
 		nextStoryPanelButton.SetActive(true);
 
-        yield return UITweens.FadeCanvasIn(bgCanvasGroup, 0.5f);
+        yield return UITweens.FadeCanvasIn(bgCanvasGroup, Constants.STORY_UI_FADE_DURATION);
 	}
 
 	public void NextStoryPanelButtonPressed ()
@@ -395,7 +395,7 @@ public class GameStateManager : MonoBehaviour
     IEnumerator FadeClosingToOpeningStoryPanel ()
 	{
 		// Fade out closing story image
-		yield return UITweens.FadeCanvasOut (storyCanvasGroup, 0.5f);
+		yield return UITweens.FadeCanvasOut (storyCanvasGroup, Constants.STORY_UI_FADE_DURATION);
 
 		storyCanvasGroup.alpha = 0f;
 		nextStoryPanelButton.SetActive (false);
@@ -413,7 +413,7 @@ public class GameStateManager : MonoBehaviour
 
 			nextLevelButton.SetActive (true);
 
-			yield return UITweens.FadeCanvasIn (storyCanvasGroup, 0.5f);
+			yield return UITweens.FadeCanvasIn (storyCanvasGroup, Constants.STORY_UI_FADE_DURATION);
 		} 
 		else 
 		{
