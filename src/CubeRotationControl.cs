@@ -146,7 +146,7 @@ public class CubeRotationControl : MonoBehaviour, ICheckConfig {
 				Debug.LogWarning ("ERROR: CubeRotationControl: " + DIGUtil.GetHierarchyPath (transform) + "Cube needs to have TAG set to: Cube", this);
 			}
 		}
-		Transform[] childrenTransforms = GetComponentsInChildren<Transform> () as Transform[];
+		Transform[] childrenTransforms = GetComponentsInChildren<Transform> ();
 		for (int i = 0; i < childrenTransforms.Length; i++) {
 			if (childrenTransforms [i] != transform && childrenTransforms [i].CompareTag ("Cube")) {
 				Debug.LogWarning ("ERROR: CubeRotationControl: " + DIGUtil.GetHierarchyPath (childrenTransforms [i]) + "Child is tagged as Cube, which is only for the Cube GameObject. <======== This is a big deal!!!!!", childrenTransforms [i]);
@@ -348,9 +348,7 @@ public class CubeRotationControl : MonoBehaviour, ICheckConfig {
 			angle = 180;
 		}
 
-		Quaternion finalValue = Quaternion.AngleAxis (angle, rotationAxis) * transform.localRotation;
-
-		transform.localRotation = finalValue;
+		transform.localRotation = Quaternion.AngleAxis (angle, rotationAxis) * transform.localRotation;
 		transform.localScale = Vector3.one;
 
 		IsRotating = false;

@@ -196,7 +196,7 @@ public class FocusCamera : MonoBehaviour, ICheckConfig {
 		float openTime = 0;
 
 		while (currentCameraHeight < cameraHeight) { // expand window
-			currentCameraHeight = Mathf.Clamp((openTime / windowOpenCloseDuration) * (float) cameraHeight, 1, cameraHeight);
+			currentCameraHeight = Mathf.Clamp((openTime / windowOpenCloseDuration) * cameraHeight, 1, cameraHeight);
 			UpdateImageHeight(currentCameraHeight);
 			openTime += Time.deltaTime;
 			yield return null;
@@ -229,7 +229,7 @@ public class FocusCamera : MonoBehaviour, ICheckConfig {
 		// This allows the Image to gracefully close
 		float closeTime = 0;
 		while (currentCameraHeight > 1) { // close window
-			currentCameraHeight = Mathf.Clamp(cameraHeight - (closeTime / windowOpenCloseDuration) * (float) cameraHeight, 1, cameraHeight);
+			currentCameraHeight = Mathf.Clamp(cameraHeight - (closeTime / windowOpenCloseDuration) * cameraHeight, 1, cameraHeight);
 			UpdateImageHeight(currentCameraHeight);
 			closeTime += Time.deltaTime;
 			yield return null;
