@@ -184,7 +184,7 @@ public class ActiveFaceSwitch : SwitchEventBase, ICheckConfig
                 float time = 0;
 
                 while (cab.ActionComplete() == false &&
-                    time < (cab.ActiveDuration + 0.45f))
+                    time < (cab.ActiveDuration + Constants.CUBE_ROTATION_DURATION))
                 {
                     time += Time.deltaTime;
                     yield return null;
@@ -221,7 +221,7 @@ public class ActiveFaceSwitch : SwitchEventBase, ICheckConfig
                 float time = 0;
 
                 while (cab.ActionComplete() == false &&
-                    time < (cab.ActiveDuration + 0.45f))
+                    time < (cab.ActiveDuration + Constants.CUBE_ROTATION_DURATION))
                 {
                     time += Time.deltaTime;
                     yield return null;

@@ -33,7 +33,7 @@ public class GameStateManager : MonoBehaviour
 	{
 		// Set target frame rate to 60 or 30 fps depending on device's processor performance
 		var perfClass = DeviceInfo.GetProcessorPerformanceClass ();
-		Application.targetFrameRate = ((int)perfClass <= 1 ? Constants.APP_TARGET_FRAME_RATE_SLOW : Constants.APP_TARGET_FRAME_RATE);// Even level 1 can't run 60fps on some phones. Cap the fps to prevent them from overheating
+		Application.targetFrameRate = ((int)perfClass <= (int)DeviceInfo.ProcessorPerformanceClass.Medium ? Constants.APP_TARGET_FRAME_RATE_SLOW : Constants.APP_TARGET_FRAME_RATE);// Even level 1 can't run 60fps on some phones. Cap the fps to prevent them from overheating
 		Resources.UnloadUnusedAssets();
 
         bgCanvasGroup = GameObject.Find ("UI Background").GetComponent<CanvasGroup> ();
@@ -370,7 +370,7 @@ public class GameStateManager : MonoBehaviour
 			BackgroundMusicManager.Play(levelConfig.NextLevelData.backgroundMusicPlaylist);
 		}
 
-		yield return new WaitForSeconds(1.25f);
+		yield return new WaitForSeconds(Constants.GAME_OVER_DELAY_DURATION);
 
         // Ask for a review if this level is a review enabled level
         for (var i = 0; i < Constants.LEVELS_FOR_REVIEW_PROMPTS.Length; i++)

@@ -92,7 +92,7 @@ public class MultiSwitchMonitor : SwitchEventBase
                 yield return null; // wait a single frame to ensure the action has completed
 
                 //realistically we'll never use a max delay this long
-                float timeTillMaxDelay = cab.ActiveDuration + 0.45f;
+                float timeTillMaxDelay = cab.ActiveDuration + Constants.CUBE_ROTATION_DURATION;
                 float timeElapsed = 0;
                 while (!cab.ActionComplete() && timeElapsed < timeTillMaxDelay)
                 {
@@ -122,7 +122,7 @@ public class MultiSwitchMonitor : SwitchEventBase
                 yield return null; // wait a single frame to ensure the action has completed
 
                 //realistically we'll never use a max delay this long
-                float timeTillMaxDelay = cab.ActiveDuration + 0.45f;
+                float timeTillMaxDelay = cab.ActiveDuration + Constants.CUBE_ROTATION_DURATION;
                 float timeElapsed = 0;
                 while (!cab.ActionComplete() && timeElapsed < timeTillMaxDelay)
                 {

@@ -187,7 +187,7 @@ public class PathfindingNode : MonoBehaviour, ICheckConfig
             nodeUpdateSleep = isRestricted ? PATHFINDING_NODE_INTERIOR_WAIT : PATHFINDING_NODE_WAIT;
         }
 
-        enableRandomizationSleep = new WaitForSeconds(1f * Random.value);
+        enableRandomizationSleep = new WaitForSeconds(Constants.PATHFINDING_STARTING_DELAY_TIME * Random.value);
 
         isStarted = true;
         StopAllCoroutines();

@@ -17,7 +17,7 @@ public class SessionCheckpointGlow : MonoBehaviour
     {
         glowMeshRenderer = GetComponent<MeshRenderer>();
         parentFaceFader = DIGUtil.GetParentFaceFader(transform);
-        faceFaderSleep = new WaitForSeconds(0.5f);
+        faceFaderSleep = new WaitForSeconds(Constants.FIREBREAK_GLOW_FACE_SLEEP);
     }
 
     // Start is called before the first frame update
@@ -78,7 +78,7 @@ public class SessionCheckpointGlow : MonoBehaviour
 
         while (glowColor.a > 0)
         {
-            glowColor.a -= 0.01f;
+            glowColor.a -= Constants.FIREBREAK_GLOW_DEACTIVATION_RATE;
             glowMeshRenderer.material.color = glowColor;
             glowMeshRenderer.transform.Rotate(0, rate, 0);
             glowMeshRenderer.transform.localScale = (glowColor.a / glowRange) * meshScale * Vector3.one;

@@ -368,7 +368,7 @@ public class SpinSwitch : SwitchEventBase, ICheckConfig
 
 				float t = 0f;
 				// let this play out until we hit the end time, or the action before the end time has completed
-				while (!cab.ActionComplete() && t < (cab.ActiveDuration + 0.45f))
+				while (!cab.ActionComplete() && t < (cab.ActiveDuration + Constants.CUBE_ROTATION_DURATION))
 				{
 					t += Time.deltaTime;
 					yield return null;
@@ -401,7 +401,7 @@ public class SpinSwitch : SwitchEventBase, ICheckConfig
 
 				float t = 0f;
 				// let this play out until we hit the end time, or the action before the end time has completed
-				while (!cab.ActionComplete() && t < (cab.ActiveDuration + 0.45f))
+				while (!cab.ActionComplete() && t < (cab.ActiveDuration + Constants.CUBE_ROTATION_DURATION))
 				{
 					t += Time.deltaTime;
 					yield return null;

@@ -76,7 +76,7 @@ public class StoryViewer : MonoBehaviour
         imageCanvasGroup.alpha = 0;
         imageCanvasGroup.interactable = false;
 
-        yield return UITweens.FadeCanvasIn(imageCanvasGroup, 0.2f);
+        yield return UITweens.FadeCanvasIn(imageCanvasGroup, Constants.LEVEL_SELECTOR_STORY_IMAGE_FADE_DURATION);
         imageCanvasGroup.alpha = 1;
         imageCanvasGroup.interactable = true;
     }
@@ -90,7 +90,7 @@ public class StoryViewer : MonoBehaviour
 
     private IEnumerator NextImageCoroutine()
     {
-        yield return UITweens.FadeCanvasOut(imageCanvasGroup, 0.2f);
+        yield return UITweens.FadeCanvasOut(imageCanvasGroup, Constants.LEVEL_SELECTOR_STORY_IMAGE_FADE_DURATION);
         imageCanvasGroup.alpha = 0;
         imageCanvasGroup.interactable = false;
 
@@ -129,7 +129,7 @@ public class StoryViewer : MonoBehaviour
 
         previousImageButton.SetActive(true);
 
-        yield return UITweens.FadeCanvasIn(imageCanvasGroup, 0.2f);
+        yield return UITweens.FadeCanvasIn(imageCanvasGroup, Constants.LEVEL_SELECTOR_STORY_IMAGE_FADE_DURATION);
         imageCanvasGroup.alpha = 1;
         imageCanvasGroup.interactable = true;
         uiCanvasGroup.interactable = true;
@@ -144,7 +144,7 @@ public class StoryViewer : MonoBehaviour
 
     private IEnumerator PreviousImageCoroutine()
     {
-        yield return UITweens.FadeCanvasOut(imageCanvasGroup, 0.2f);
+        yield return UITweens.FadeCanvasOut(imageCanvasGroup, Constants.LEVEL_SELECTOR_STORY_IMAGE_FADE_DURATION);
         imageCanvasGroup.alpha = 0;
         imageCanvasGroup.interactable = false;
         
@@ -171,7 +171,7 @@ public class StoryViewer : MonoBehaviour
 
         nextImageButton.SetActive(true);
 
-        yield return UITweens.FadeCanvasIn(imageCanvasGroup, 0.2f);
+        yield return UITweens.FadeCanvasIn(imageCanvasGroup, Constants.LEVEL_SELECTOR_STORY_IMAGE_FADE_DURATION);
         imageCanvasGroup.alpha = 1;
         imageCanvasGroup.interactable = true;
         uiCanvasGroup.interactable = true;
